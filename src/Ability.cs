@@ -528,3 +528,42 @@ public class ChannelBoost : Ability {
 		
 	}
 }
+
+/// <summary>
+/// Base of every card ability. The played card and the effect target are left out of a card's
+/// deep clone.
+/// </summary>
+[Serializable]
+public abstract class Ability {
+	public string name;
+	protected string description;
+	protected bool isAllowed;
+	protected TargetType targetType;
+	public int cost;
+	public int lifespan;
+	public int numCards;
+	public int attack;
+	public int health;
+
+	[NonSerialized]
+	protected GameObject targetObject;
+	[NonSerialized]
+	protected ChannelCard channelCard;
+
+	protected Ability() {
+	}
+
+	public virtual string Name { get { return name; } }
+	public abstract string Description { get; }
+	public abstract string IconName { get; }
+
+	public abstract void SetupEffect(ChannelCard channelCard);
+	public abstract void RemoveEffect(ChannelCard channelCard);
+	public virtual void UpdateEffect(ChannelCard channelCard) {
+	}
+	public virtual void CheckEffect() {
+	}
+
+	protected abstract void EnableEffect();
+	protected abstract void DisableEffect();
+}

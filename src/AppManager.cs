@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.ComponentModel;
 using System.Reflection;
-using CielaSpike;
 using PlayFab;
 using UnityEngine.Analytics;
 using PlayFab.Json;

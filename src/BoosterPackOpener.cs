@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.scripts.playfab;
 using PlayFab;
 using PlayFab.ClientModels;
 using PlayFab.Json;

@@ -7,7 +7,6 @@ using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
-using Utils;
 using Json = PlayFab.Json;
 
 public class CollectionBrowser : MonoBehaviour

@@ -1,0 +1,6 @@
+public class EventManager
+{
+    public static EventManager Instance = new EventManager();
+
+    public void TriggerOnContinue() { }
+}

@@ -1,0 +1,4 @@
+public enum FadeType {
+	In,
+	Out
+}

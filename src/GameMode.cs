@@ -1,0 +1,7 @@
+public enum GameMode {
+	REALTIME,
+	TURNBASED,
+	TUTORIAL,
+	PVP_RANDOM,
+	PVP_FRIENDS
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class PvpSelection : MonoBehaviour
+{
+    public bool LoadNextLevel;
+
+    public void OnBackToMenu()
+    {
+    }
+}

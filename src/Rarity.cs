@@ -1,0 +1,5 @@
+public enum Rarity {
+	Basic = 0,
+	Rare = 1,
+	Legendary = 2
+}

@@ -1,0 +1,182 @@
+// Stand-in for Photon PUN (the online-room service): one local client. Connecting, joining or
+// creating rooms happen at once on this machine; the host side (PhotonHost) lets a remote player
+// join, send its RPCs and stream values, and leave. Not Photon; only what the game calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace ExitGames.Client.Photon { }
+
+namespace Photon
+{
+	public class MonoBehaviour : UnityEngine.MonoBehaviour { }
+}
+
+[AttributeUsage(AttributeTargets.Method)]
+public class PunRPC : Attribute { }
+
+public enum PhotonTargets { All, Others, AllBuffered, OthersBuffered }
+public enum DisconnectCause { DisconnectByClientTimeout, DisconnectByServerTimeout, Exception }
+
+public class PhotonPlayer
+{
+	public string name;
+	public int ID;
+	public bool isLocal;
+	public PhotonPlayer(string name, int id, bool isLocal) { this.name = name; ID = id; this.isLocal = isLocal; }
+}
+
+public class Room
+{
+	public string Name;
+	public bool IsOpen = true;
+	public bool IsVisible = true;
+	public int MaxPlayers;
+	public readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+	public int playerCount { get { return players.Count; } }
+	public int PlayerCount { get { return players.Count; } }
+}
+
+public class RoomOptions { public byte MaxPlayers; public bool IsVisible = true; public bool IsOpen = true; }
+public class TypedLobby { public static readonly TypedLobby Default = new TypedLobby(); }
+
+public class NetworkingPeer
+{
+	public List<string> AvailableRegions;
+	public string CloudRegion = "local";
+}
+
+public struct PhotonMessageInfo
+{
+	public PhotonPlayer sender;
+	public double timestamp;
+	public PhotonMessageInfo(PhotonPlayer sender, double timestamp) { this.sender = sender; this.timestamp = timestamp; }
+}
+
+public class PhotonStream
+{
+	private readonly Queue<object> values;
+	public readonly bool isWriting;
+	public PhotonStream(bool isWriting, IEnumerable<object> values) { this.isWriting = isWriting; this.values = new Queue<object>(values ?? new object[0]); }
+	public void SendNext(object value) { values.Enqueue(value); }
+	public object ReceiveNext() { return values.Dequeue(); }
+	public List<object> ToList() { return values.ToList(); }
+}
+
+public class PhotonView : UnityEngine.MonoBehaviour
+{
+	public bool isMine = true;
+	public int viewID;
+
+	/// <summary>Calls to others are kept for the host side to read as the remote client would receive them.</summary>
+	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
+	{
+		PhotonNetwork.SentRPCs.Add(Tuple.Create(viewID, methodName, parameters));
+	}
+}
+
+public static class PhotonNetwork
+{
+	public static bool connected;
+	public static bool insideLobby;
+	public static bool isMasterClient;
+	public static bool isMessageQueueRunning = true;
+	public static string gameVersion;
+	public static string playerName = "";
+	public static Room room;
+	public static PhotonPlayer player = new PhotonPlayer("", 1, true);
+	public static NetworkingPeer networkingPeer = new NetworkingPeer();
+	public static readonly List<Room> Rooms = new List<Room>();
+	public static readonly List<Tuple<int, string, object[]>> SentRPCs = new List<Tuple<int, string, object[]>>();
+	public static readonly List<GameObject> Views = new List<GameObject>();
+	private static int nextViewId = 1;
+
+	public static double time { get { return Time.time; } }
+	public static bool inRoom { get { return room != null; } }
+	public static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => !p.isLocal).ToArray(); } }
+
+	internal static void Broadcast(string message, object argument = null)
+	{
+		foreach (GameObject go in Engine_LiveRoots()) go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
+	}
+
+	internal static IEnumerable<GameObject> Engine_LiveRoots()
+	{
+		return UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>().Select(b => b.gameObject).Distinct().ToList();
+	}
+
+	public static bool ConnectUsingSettings(string version)
+	{
+		gameVersion = version;
+		connected = true;
+		player.name = playerName;
+		Broadcast("OnConnectedToPhoton");
+		Broadcast("OnConnectedToMaster");
+		return true;
+	}
+
+	public static void Disconnect()
+	{
+		if (room != null) LeaveRoom();
+		connected = false;
+		Broadcast("OnDisconnectedFromPhoton");
+	}
+
+	public static bool JoinLobby() { insideLobby = true; Broadcast("OnJoinedLobby"); return true; }
+
+	public static bool JoinRandomRoom()
+	{
+		Room open = Rooms.FirstOrDefault(r => r.IsOpen && r.IsVisible && (r.MaxPlayers == 0 || r.playerCount < r.MaxPlayers));
+		if (open == null) { Broadcast("OnPhotonRandomJoinFailed"); return false; }
+		Enter(open, false);
+		return true;
+	}
+
+	public static bool JoinRoom(string roomName)
+	{
+		Room target = Rooms.FirstOrDefault(r => r.Name == roomName && r.IsOpen);
+		if (target == null) { Broadcast("OnPhotonJoinRoomFailed"); return false; }
+		Enter(target, false);
+		return true;
+	}
+
+	public static bool CreateRoom(string roomName, RoomOptions options, TypedLobby lobby)
+	{
+		Room created = new Room { Name = roomName ?? Guid.NewGuid().ToString("N"), MaxPlayers = options != null ? options.MaxPlayers : 0, IsVisible = options == null || options.IsVisible };
+		Rooms.Add(created);
+		Enter(created, true);
+		Broadcast("OnCreatedRoom");
+		return true;
+	}
+
+	private static void Enter(Room target, bool master)
+	{
+		room = target;
+		isMasterClient = master || target.players.Count == 0;
+		player.name = playerName;
+		target.players.Add(player);
+		Broadcast("OnJoinedRoom");
+	}
+
+	public static bool LeaveRoom()
+	{
+		if (room == null) return false;
+		room.players.Remove(player);
+		if (room.players.Count == 0) Rooms.Remove(room);
+		room = null;
+		isMasterClient = false;
+		Broadcast("OnLeftRoom");
+		return true;
+	}
+
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
+	{
+		GameObject prefab = Resources.Load<GameObject>(prefabName);
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
+		PhotonView view = go.GetComponent<PhotonView>();
+		if (view != null) { view.viewID = nextViewId++; view.isMine = true; }
+		Views.Add(go);
+		return go;
+	}
+}
