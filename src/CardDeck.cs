@@ -122,8 +122,6 @@ public class CardDeck
                 var deckItem = new CardDeck.DeckItem();
                 deckItem.Count = count;
                 deckItem.Card = cardType.standardCard;
-                // Deck cards start with health zeroed.
-                deckItem.Card.SetHealth(0);
                 deckList.Add(deckItem);
             }
         }

@@ -107,22 +107,19 @@ public class CardDefinition
 
     public CardDefinition SetHealth(int health)
     {
-        // Health always becomes 0 whatever is passed.
-        this.health = 0;
+        this.health = health;
         return this;
     }
 
     public CardDefinition SetDPen(int dPen)
     {
-        // dPen is always stored as 0.
-        this.dPen = 0;
+        this.dPen = dPen;
         return this;
     }
 
     public virtual CardDefinition SetLifespan(int lifespan)
     {
-        // Base cards always get lifespan 500; only boosters keep the passed value.
-        this.lifespan = 500;
+        this.lifespan = lifespan;
         return this;
     }
 

@@ -14,7 +14,16 @@ public class ChannelBust : ChannelBoost
     /// once over repeated checks.
     /// </summary>
     private Dictionary<string, double> affectedCards = new Dictionary<string, double>();
+    // Played cards are scene objects and cannot be cloned with the card, so a clone starts with
+    // an empty list.
+    [NonSerialized]
     private List<ChannelCard> killedCards = new List<ChannelCard>();
+
+    [System.Runtime.Serialization.OnDeserialized]
+    private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
+    {
+        killedCards = new List<ChannelCard>();
+    }
 
     public ChannelBust() : base()
     {

@@ -442,6 +442,12 @@ public class Helper {
           case "WipeOut":
             a = new WipeOut();
             break;
+          case "Mobility":
+            a = new Mobility();
+            break;
+          case "Discard":
+            a = new Discard();
+            break;
         }
 
         if( v.ContainsKey( "name" ) ) {

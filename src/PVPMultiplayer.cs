@@ -1,6 +1,12 @@
 using System;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 
+/// <summary>
+/// The persistent online manager on the photon manager object: the player's online status, room
+/// matchmaking and friend challenges.
+/// </summary>
 public class PVPMultiplayer : PhotonUtils
 {
     public static PVPMultiplayer Instance;
@@ -19,6 +25,12 @@ public class PVPMultiplayer : PhotonUtils
     public event Action OnWaitingToJoin;
     public event Action<float> OnTimerValue;
 
+    void Awake()
+    {
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void StartGame() { }
     public void AcceptChallenge(string friendName) { }
     public void KickPlayers(string name, bool reject) { }
@@ -26,5 +38,17 @@ public class PVPMultiplayer : PhotonUtils
     public void DeckSelected(bool selected) { }
     public void LeaveCurrentRoom(string friendId) { }
     public void GameEnd() { }
-    public void UpdateUserStatus(int online, int available) { }
+
+    /// <summary>
+    /// Publishes whether the player is online and free for a challenge.
+    /// </summary>
+    public void UpdateUserStatus(int online, int available)
+    {
+        var request = new ExecuteCloudScriptRequest
+        {
+            FunctionName = "updateUserStatus",
+            FunctionParameter = new { online = online, available = available }
+        };
+        PlayFabClientAPI.ExecuteCloudScript(request, (result) => { }, (err) => { Helper.Log(err); });
+    }
 }

@@ -108,16 +108,13 @@ public class StrategyCardDefinition
         }
     }
 
-    /// <summary>
-    /// Health always reads 0 and the setter always stores 0, whatever is passed.
-    /// </summary>
     public int Health {
         get {
-            return 0;
+            return this.health;
         }
 
         private set {
-            this.health = 0;
+            this.health = value;
         }
     }
 

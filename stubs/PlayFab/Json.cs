@@ -46,8 +46,9 @@ namespace PlayFab.Json
 					array.AddRange(token.Children().Select(Plain));
 					return array;
 				case JTokenType.Integer:
-					System.Numerics.BigInteger n = token.Value<System.Numerics.BigInteger>();
-					return n < 0 ? (object)(long)n : (object)(ulong)n;
+					object n = ((JValue)token).Value;
+					if (n is long l) return l < 0 ? (object)l : (object)(ulong)l;
+					return (ulong)(System.Numerics.BigInteger)n;
 				case JTokenType.Float: return token.Value<double>();
 				case JTokenType.Boolean: return token.Value<bool>();
 				case JTokenType.Null:

@@ -1,5 +1,6 @@
-// Stand-in for the PlayFab client SDK (PlayFabClientAPI): each call is answered at once, on the
-// caller's frame, by the in-process backend stand-in (PlayFabBackend).
+// Stand-in for the PlayFab client SDK (PlayFabClientAPI): the in-process backend stand-in
+// (PlayFabBackend) works each call out at once; its answer reaches the callback on the next frame,
+// on the main loop, in the order the calls were made.
 using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
@@ -14,10 +15,10 @@ namespace PlayFab
 			try {
 				result = call();
 			} catch (PlayFabException e) {
-				if (err != null) err(e.Error);
+				UnityEngine.Engine.posted.Add(() => { if (err != null) err(e.Error); });
 				return;
 			}
-			if (ok != null) ok(result);
+			UnityEngine.Engine.posted.Add(() => { if (ok != null) ok(result); });
 		}
 
 		public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> ok, Action<PlayFabError> err, object customData = null, Dictionary<string, string> extraHeaders = null)

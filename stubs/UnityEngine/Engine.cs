@@ -89,6 +89,7 @@ namespace UnityEngine
 			Engine.timedDestroys.Clear();
 			Engine.pendingDestroys.Clear();
 			Engine.invokes.Clear();
+			Engine.posted.Clear();
 			Engine.pendingScene = null;
 			Scenes.Clear();
 			Prefabs.Clear();
@@ -107,6 +108,7 @@ namespace UnityEngine
 		internal static readonly List<Object> pendingDestroys = new List<Object>();
 		internal static readonly List<Tuple<float, MonoBehaviour, string>> invokes = new List<Tuple<float, MonoBehaviour, string>>();
 		internal static string pendingScene;
+		internal static readonly List<Action> posted = new List<Action>();
 		private static readonly Dictionary<Tuple<Type, string, bool>, MethodInfo> methods = new Dictionary<Tuple<Type, string, bool>, MethodInfo>();
 
 		internal static void Register(GameObject go) { objects.Add(go); }
@@ -345,6 +347,10 @@ namespace UnityEngine
 			Time.deltaTime = EngineHost.DeltaTime;
 			Time.time += Time.deltaTime;
 			Time.frameCount++;
+
+			List<Action> answers = posted.ToList();
+			posted.Clear();
+			foreach (Action answer in answers) answer();
 
 			for (int pass = 0; pass < 10; pass++) {
 				List<MonoBehaviour> unstarted = Active().Where(b => !b.started).ToList();

@@ -116,17 +116,18 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("open url " + url); }
 	}
 
+	/// <summary>Kept in memory; a null key holds nothing.</summary>
 	public static class PlayerPrefs
 	{
 		private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
+		public static bool HasKey(string key) { return key != null && values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
+		public static int GetInt(string key, int defaultValue) { return key != null && values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetString(string key, string value) { values[key] = value; }
-		public static void DeleteKey(string key) { values.Remove(key); }
+		public static string GetString(string key, string defaultValue) { return key != null && values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+		public static void SetInt(string key, int value) { if (key != null) values[key] = value; }
+		public static void SetString(string key, string value) { if (key != null) values[key] = value; }
+		public static void DeleteKey(string key) { if (key != null) values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
 		public static void Save() { }
 	}

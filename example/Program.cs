@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Starts the game in the stand-in engine: builds the AppStart scene, signs up (or logs in) with
+/// the email, password and name on the command line, and prints what the screen shows.
+/// Usage: dotnet run --project example [signup|login] [email] [password] [name]
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string mode = args.Length > 0 ? args[0] : "signup";
+		string email = args.Length > 1 ? args[1] : "player@example.com";
+		string password = args.Length > 2 ? args[2] : "secret123";
+		string name = args.Length > 3 ? args[3] : "Player";
+		if (Environment.GetEnvironmentVariable("GAME_LOG") != null) EngineHost.Log = Console.WriteLine;
+
+		Scenes.Register();
+		EngineHost.LoadScene("AppStart");
+		EngineHost.RunFrame();
+		LoginManager loginManager = UnityEngine.Object.FindObjectsOfType<LoginManager>().First();
+		if (mode == "login") {
+			loginManager.ShowLogin();
+			EngineHost.RunFrame();
+			loginManager.login.email.text = email;
+			loginManager.login.passwordInput.value = password;
+			loginManager.login.Submit();
+		} else {
+			loginManager.ShowSignUp();
+			EngineHost.RunFrame();
+			loginManager.signup.email.text = email;
+			loginManager.signup.passwordInput.value = password;
+			loginManager.signup.screenName.text = name;
+			loginManager.signup.termsOfA.value = true;
+			loginManager.signup.Submit();
+		}
+		EngineHost.RunFrames(2);
+		Print();
+		EngineHost.RunUntil(() => EngineHost.ActiveScene != "AppStart", 30f);
+		Print();
+		return 0;
+	}
+
+	static void Print()
+	{
+		foreach (string line in Scenes.Screen()) Console.WriteLine(line);
+	}
+}

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The host's part of the engine: the prefabs and scene objects that Unity's scene and prefab
+/// files would hold, wired the way the inspector would wire them.
+/// </summary>
+public static class Scenes
+{
+	public static GameObject LoaderPrefab, MsgWindowPrefab, PromptPrefab;
+
+	public static GameObject Obj(string name, GameObject parent = null)
+	{
+		return parent == null ? new GameObject(name) : EngineHost.Child(parent, name);
+	}
+
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		return Obj(name, parent).AddComponent<T>();
+	}
+
+	public static UILabel Label(GameObject parent, string name) { return Add<UILabel>(parent, name); }
+	public static UISprite Sprite(GameObject parent, string name) { return Add<UISprite>(parent, name); }
+
+	/// <summary>Registers the prefabs and every scene the game loads; then the AppStart scene can be loaded.</summary>
+	public static void Register()
+	{
+		EngineHost.Reset();
+		LoaderPrefab = EngineHost.Prefab("Loader");
+		LoaderPrefab.AddComponent<Loading>();
+
+		MsgWindowPrefab = EngineHost.Prefab("MsgWindow");
+		MsgWindow msg = MsgWindowPrefab.AddComponent<MsgWindow>();
+		msg.msgLabel = Label(MsgWindowPrefab, "Message");
+		msg.button = Add<UIButton>(MsgWindowPrefab, "Button");
+		msg.btnLabel = Label(msg.button.gameObject, "Label");
+
+		PromptPrefab = EngineHost.Prefab("PromptWindow");
+		PromptWindow prompt = PromptPrefab.AddComponent<PromptWindow>();
+		prompt.msgLabel = Label(PromptPrefab, "Message");
+		prompt.okLabel = Label(PromptPrefab, "Ok");
+		prompt.cancelLabel = Label(PromptPrefab, "Cancel");
+
+		EngineHost.Scenes["AppStart"] = BuildAppStart;
+		EngineHost.Scenes["MainMenu"] = BuildMainMenu;
+	}
+
+	static GameObject MainObject()
+	{
+		GameObject main = Obj("Main");
+		Add<AudioSource>(main, "Music");
+		return main;
+	}
+
+	static AudioTransition Transition(GameObject main)
+	{
+		AudioTransition transition = main.AddComponent<AudioTransition>();
+		transition.loader = LoaderPrefab;
+		return transition;
+	}
+
+	static void BuildAppStart()
+	{
+		GameObject main = MainObject();
+		if (GameObject.Find("Resource Manager") == null) {
+			GameObject resources = Obj("Resource Manager");
+			resources.AddComponent<AudioSource>();
+			ResourceManager manager = resources.AddComponent<ResourceManager>();
+			manager.loaderPrefab = LoaderPrefab;
+			manager.msgWindowPrefab = MsgWindowPrefab;
+			Obj("Atlas Cache").AddComponent<AtlasCache>();
+		}
+
+		GameObject photon = Obj("Photon Manager");
+		photon.tag = "PhotonManager";
+		photon.SetActive(false);
+		photon.AddComponent<PVPMultiplayer>();
+
+		Obj("App").AddComponent<AppManager>();
+
+		GameObject notifications = Obj("Challenge Notifications");
+		GeneratePlayers players = Add<GeneratePlayers>(notifications, "Players");
+		Obj("Title", players.gameObject);
+		Add<UIGrid>(Obj("Scroll", players.gameObject), "Grid");
+
+		LoginManager loginManager = Add<LoginManager>(main, "Login Manager");
+		loginManager.audioHandler = Transition(main);
+		loginManager.generatePlayer = players;
+		loginManager.photonManager = photon;
+		loginManager.MainLayout = Obj("Main Layout", main);
+
+		GameObject loginForm = Obj("Login", main);
+		loginForm.SetActive(false);
+		Login login = loginForm.AddComponent<Login>();
+		login.email = Label(loginForm, "Email");
+		login.passwordInput = Add<UIInput>(loginForm, "Password");
+		login.loaderPrefab = LoaderPrefab;
+		login.msgWindowPrefab = MsgWindowPrefab;
+		login.photonManager = photon;
+		loginManager.login = login;
+
+		GameObject signupForm = Obj("Signup", main);
+		signupForm.SetActive(false);
+		Signup signup = signupForm.AddComponent<Signup>();
+		signup.email = Label(signupForm, "Email");
+		signup.screenName = Label(signupForm, "Screen Name");
+		signup.passwordInput = Add<UIInput>(signupForm, "Password");
+		signup.termsOfA = Add<UIToggle>(signupForm, "Terms");
+		Add<UIButton>(signup.termsOfA.gameObject, "Button");
+		signup.emailErrorIndicator = Label(signupForm, "Email Error");
+		signup.pwdErrorIndicator = Label(signupForm, "Password Error");
+		signup.screenNameErrorIndicator = Label(signupForm, "Screen Name Error");
+		signup.termsOfAErrorIndicator = Sprite(signupForm, "Terms Error");
+		signup.inviteCodeGameObject = Obj("Invite", signupForm);
+		signup.inviteCode = Label(signup.inviteCodeGameObject, "Code");
+		signup.inviteCodeErrorIndicator = Label(signup.inviteCodeGameObject, "Code Error");
+		signup.audioHandler = loginManager.audioHandler;
+		signup.loaderPrefab = LoaderPrefab;
+		signup.msgWindowPrefab = MsgWindowPrefab;
+		signup.tutWindow = NGUITools.AddChild(main, MsgWindowPrefab).GetComponent<MsgWindow>();
+		signup.tutWindow.gameObject.SetActive(false);
+		signup.okLabelColor = Color.white;
+		signup.photonManager = photon;
+		loginManager.signup = signup;
+	}
+
+	static void BuildMainMenu()
+	{
+		GameObject main = MainObject();
+		main.AddComponent<MenuHandler>();
+		UserUtils user = Add<UserUtils>(main, "User");
+		user.gameObject.AddComponent<AudioSource>();
+		user.audioHandler = Transition(main);
+	}
+
+	/// <summary>What the screen shows: the scene, open message windows and prompts.</summary>
+	public static List<string> Screen()
+	{
+		List<string> lines = new List<string> { "scene: " + EngineHost.ActiveScene };
+		lines.AddRange(Object.FindObjectsOfType<MsgWindow>().Select(w => "message: " + w.msgText));
+		lines.AddRange(Object.FindObjectsOfType<PromptWindow>().Select(w => "prompt: " + w.msgText));
+		return lines;
+	}
+}
