@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -11,11 +13,23 @@ public abstract class GameTest
 	protected GameTest()
 	{
 		Scenes.Register();
+		EngineHost.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		PlayFabBackend.Reset();
 		GameManager.ClearCurrentUser();
 		GameManager.PLAY_MODE = GameMode.REALTIME;
 		if (!GameManager.CONFIG_LOADED) new GameObject("App").AddComponent<AppManager>();
 	}
+
+	/// <summary>An account made on the backend, as an earlier sign-up would have left it.</summary>
+	protected static PlayFabAccount Account(string email = "ann@example.com", string name = "Ann")
+	{
+		PlayFabBackend.RegisterPlayFabUser(new PlayFab.ClientModels.RegisterPlayFabUserRequest { Email = email, Password = "secret123", DisplayName = name, Username = name });
+		PlayFabAccount account = PlayFabBackend.Current;
+		PlayFabBackend.SessionTicket = null;
+		return account;
+	}
+
+	protected static List<string> Messages() { return Scenes.Screen().Where(l => l.StartsWith("message: ")).Select(l => l.Substring(9)).ToList(); }
 
 	protected static void Frames(float seconds) { EngineHost.RunUntil(() => false, seconds); }
 
