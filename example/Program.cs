@@ -40,7 +40,37 @@ public static class Program
 		Print();
 		EngineHost.RunUntil(() => EngineHost.ActiveScene != "AppStart", 30f);
 		Print();
+		if (GameManager.PLAYFAB_USER == null) return 1;
+
+		GameManager.PLAYERDECKDEFINITION = GameManager.GetDecks()[0];
+		GameManager.OPPONENT = GameManager.GetOpponents()[0];
+		PlayMatch("RealTime");
 		return 0;
+	}
+
+	/// <summary>Plays the match scene: each few seconds the player drags an affordable card onto a lane with room.</summary>
+	static void PlayMatch(string scene)
+	{
+		Application.LoadLevel(scene);
+		EngineHost.RunFrames(2);
+		Console.WriteLine("scene: " + EngineHost.ActiveScene + ", " + GameManager.SCREENNAME + " against " + GameManager.OPPONENT.Name);
+		float nextBoard = Time.time + 15f;
+		while (EngineHost.ActiveScene == scene && Time.time < 900f) {
+			Player me = Scenes.Side(1);
+			foreach (PlayerCard card in Scenes.Hand(me).Where(c => c.dragger.enabled)) {
+				Channel lane = Scenes.Lanes().FirstOrDefault(l => me.CheckIfOnOkChannel(card.GetCardDefinition(), l));
+				if (lane == null) continue;
+				Console.WriteLine("play " + card.GetCardDefinition().GetName() + " on " + lane.name);
+				Scenes.Drag(card, lane);
+				break;
+			}
+			EngineHost.RunUntil(() => EngineHost.ActiveScene != scene, 3f);
+			if (Time.time >= nextBoard && EngineHost.ActiveScene == scene) {
+				Console.WriteLine(Scenes.Board());
+				nextBoard += 15f;
+			}
+		}
+		Console.WriteLine("result: " + GameManager.PLAY_RESULT + ", scene: " + EngineHost.ActiveScene);
 	}
 
 	static void Print()

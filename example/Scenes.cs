@@ -6,7 +6,7 @@ using UnityEngine;
 /// The host's part of the engine: the prefabs and scene objects that Unity's scene and prefab
 /// files would hold, wired the way the inspector would wire them.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	public static GameObject LoaderPrefab, MsgWindowPrefab, PromptPrefab;
 
@@ -27,6 +27,7 @@ public static class Scenes
 	public static void Register()
 	{
 		EngineHost.Reset();
+		UIDragDropItem.draggedItems.Clear();
 		LoaderPrefab = EngineHost.Prefab("Loader");
 		LoaderPrefab.AddComponent<Loading>();
 
@@ -44,6 +45,29 @@ public static class Scenes
 
 		EngineHost.Scenes["AppStart"] = BuildAppStart;
 		EngineHost.Scenes["MainMenu"] = BuildMainMenu;
+		RegisterMatch();
+	}
+
+	/// <summary>The AppStart objects that live across scenes once the game has started.</summary>
+	public static void Persistent()
+	{
+		if (GameObject.Find("Atlas Cache") == null) Obj("Atlas Cache").AddComponent<AtlasCache>();
+		if (GameObject.Find("Resource Manager") != null) return;
+		GameObject resources = Obj("Resource Manager");
+		resources.AddComponent<AudioSource>();
+		ResourceManager manager = resources.AddComponent<ResourceManager>();
+		manager.loaderPrefab = LoaderPrefab;
+		manager.msgWindowPrefab = MsgWindowPrefab;
+	}
+
+	/// <summary>The photon manager of the AppStart scene; the game activates it after log-in.</summary>
+	public static GameObject PhotonManager(bool active)
+	{
+		GameObject photon = Obj("Photon Manager");
+		photon.tag = "PhotonManager";
+		photon.SetActive(active);
+		photon.AddComponent<PVPMultiplayer>();
+		return photon;
 	}
 
 	static GameObject MainObject()
@@ -63,19 +87,8 @@ public static class Scenes
 	static void BuildAppStart()
 	{
 		GameObject main = MainObject();
-		if (GameObject.Find("Resource Manager") == null) {
-			GameObject resources = Obj("Resource Manager");
-			resources.AddComponent<AudioSource>();
-			ResourceManager manager = resources.AddComponent<ResourceManager>();
-			manager.loaderPrefab = LoaderPrefab;
-			manager.msgWindowPrefab = MsgWindowPrefab;
-			Obj("Atlas Cache").AddComponent<AtlasCache>();
-		}
-
-		GameObject photon = Obj("Photon Manager");
-		photon.tag = "PhotonManager";
-		photon.SetActive(false);
-		photon.AddComponent<PVPMultiplayer>();
+		Persistent();
+		GameObject photon = PhotonManager(false);
 
 		Obj("App").AddComponent<AppManager>();
 

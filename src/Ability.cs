@@ -269,9 +269,7 @@ public class WipeOut : ChannelBoost {
 			isAllowed=false;
 			List<ChannelCard> opponentCards = channelCard.playedChannel.GetChannelCards(channelCard.player, false);
 			List<ChannelCard> ownerCards = channelCard.playedChannel.GetChannelCards(channelCard.player, true);
-			// allCards is the same list object as opponentCards, so AddRange also grows the list
-			// returned for the opponent.
-			List<ChannelCard> allCards = opponentCards;
+			List<ChannelCard> allCards = new List<ChannelCard>(opponentCards);
 			allCards.AddRange(ownerCards);
 			if (allCards != null){
 				List<ChannelCard> killCards = new List<ChannelCard>();
@@ -295,10 +293,12 @@ public class WipeOut : ChannelBoost {
 					}
 				}
 				if(cardsWiped){
-					// The refresh is given the opponent of this card's owner, with the cards to
-					// remove.
+					// Each side's lane is refreshed with its own wiped cards; the channel runs both,
+					// since this card is among them.
 					Player opponent = channelCard.playedChannel.GetOpponent(channelCard);
-					channelCard.RefreshChannel(opponent, killCards);
+					Channel channel = channelCard.playedChannel;
+					channel.StartCoroutine(channel.RefreshChannelPlayer(opponent, killCards.FindAll(cc => cc.player == opponent)));
+					channel.StartCoroutine(channel.RefreshChannelPlayer(channelCard.player, killCards.FindAll(cc => cc.player != opponent)));
 				}
 				Helper.Log("End EnableEffect with " + killCards.Count + " cards to clear");
 

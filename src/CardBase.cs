@@ -85,7 +85,7 @@ public class CardBase : MonoBehaviour
     /// <summary>
     /// check current time - start time of hover event and take appropriate action 
     /// </summary>
-    private void Updates()
+    private void Update()
     {
         // Fires once per hover: the flag is cleared after opening, so a new pointer enter is
         // needed to open another detail view.

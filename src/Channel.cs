@@ -625,7 +625,7 @@ public class Channel : MonoBehaviour
         if (channelPlayer != null)
         {
             Player attackee = channelPlayer.player;
-            attackee.AddToWealth(wealth);
+            attackee.AddToWealth(-wealth);
         }
     }
 

@@ -34,7 +34,19 @@ public class PVPMultiplayer : PhotonUtils
     public void StartGame() { }
     public void AcceptChallenge(string friendName) { }
     public void KickPlayers(string name, bool reject) { }
-    public void ResetFlags() { }
+    /// <summary>
+    /// Clears the waiting, challenge and room flags of the last match or challenge.
+    /// </summary>
+    public void ResetFlags()
+    {
+        wait = false;
+        challengeAccepted = false;
+        startTimer = false;
+        kickedFromRoom = false;
+        goToDeckSelectionScene = false;
+        rejectOtherChallenges = false;
+        playerJoined = null;
+    }
     public void DeckSelected(bool selected) { }
     public void LeaveCurrentRoom(string friendId) { }
     public void GameEnd() { }

@@ -77,7 +77,7 @@ public class StrategyCardBase : MonoBehaviour
         allowHoverView = !selected;
     }    
 
-    void Updates()
+    void Update()
     {
         if (allowHoverView && checkHoverTimer)
         {

@@ -214,9 +214,9 @@ namespace UnityEngine
 			}
 			if (type != typeof(Object) && type != typeof(TextAsset)) return null;
 			string dir = Path.GetDirectoryName(Path.Combine(EngineHost.ResourcesPath, path));
-			if (!Directory.Exists(dir)) return null;
-			string file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault();
-			return file == null ? null : new TextAsset { name = path, text = File.ReadAllText(file) };
+			string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
+			if (file != null) return new TextAsset { name = path, text = File.ReadAllText(file) };
+			return type == typeof(Object) ? new Texture2D(2, 2) { name = path } : null;
 		}
 	}
 
