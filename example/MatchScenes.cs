@@ -87,6 +87,7 @@ public static partial class Scenes
 		AIPrefab = Player<PlayerAI>("AI", blank);
 
 		EngineHost.Scenes["RealTime"] = () => BuildMatch<PlayManager>();
+		EngineHost.Scenes["TurnPlay"] = BuildTurnPlay;
 	}
 
 	static void DragCopy<T>(string path) where T : UIDragDropItem
@@ -123,6 +124,14 @@ public static partial class Scenes
 		c.cardComboDescLabel = Label(card, "Combo");
 		c.strategyDetailPrefab = detail;
 		return c;
+	}
+
+	static void BuildTurnPlay()
+	{
+		TurnPlayManager manager = BuildMatch<TurnPlayManager>();
+		manager.battleChannel = NGUITools.AddChild(manager.gameObject, BattleLanePrefab).GetComponent<BattleChannel>();
+		manager.endTurnButton = Add<UIButton>(manager.gameObject, "End Turn");
+		manager.turnLabel = Label(manager.endTurnButton.gameObject, "Label");
 	}
 
 	static GameObject Lane(string name, ContentType type, GameObject card)
@@ -208,8 +217,6 @@ public static partial class Scenes
 		strategies.player2 = Add<UIGrid>(strategies.gameObject, "Player-2 Strategies");
 		strategies.strategyChannelCardPrefab = StrategyCardPrefab;
 		manager.strategyChannel = strategies;
-		GameObject battleLane = NGUITools.AddChild(main, BattleLanePrefab);
-		manager.battleChannel = battleLane.GetComponent<BattleChannel>();
 		return manager;
 	}
 
@@ -218,6 +225,20 @@ public static partial class Scenes
 	public static Player Side(int index) { return Object.FindObjectsOfType<Player>().First(p => p.name == "Player-" + index); }
 
 	public static List<Channel> Lanes() { return Object.FindObjectsOfType<Channel>().Where(c => !(c is BattleChannel)).OrderBy(c => c.name).ToList(); }
+
+	public static BattleChannel BattleLane() { return Object.FindObjectsOfType<BattleChannel>().First(); }
+
+	/// <summary>The player's move: the first affordable hand card dragged onto a lane (or the battle lane) that takes it.</summary>
+	public static PlayerCard PlayACard(Player player)
+	{
+		foreach (PlayerCard card in Hand(player).Where(c => c.dragger.enabled)) {
+			Channel lane = Lanes().Cast<Channel>().Concat(Object.FindObjectsOfType<BattleChannel>()).FirstOrDefault(l => player.CheckIfOnOkChannel(card.GetCardDefinition(), l));
+			if (lane == null) continue;
+			Drag(card, lane);
+			return card;
+		}
+		return null;
+	}
 
 	public static List<PlayerCard> Hand(Player player) { return player.handGrid.GetComponentsInChildren<PlayerCard>(true).Where(c => c.GetCardDefinition() != null).ToList(); }
 

@@ -56,14 +56,8 @@ public static class Program
 		Console.WriteLine("scene: " + EngineHost.ActiveScene + ", " + GameManager.SCREENNAME + " against " + GameManager.OPPONENT.Name);
 		float nextBoard = Time.time + 15f;
 		while (EngineHost.ActiveScene == scene && Time.time < 900f) {
-			Player me = Scenes.Side(1);
-			foreach (PlayerCard card in Scenes.Hand(me).Where(c => c.dragger.enabled)) {
-				Channel lane = Scenes.Lanes().FirstOrDefault(l => me.CheckIfOnOkChannel(card.GetCardDefinition(), l));
-				if (lane == null) continue;
-				Console.WriteLine("play " + card.GetCardDefinition().GetName() + " on " + lane.name);
-				Scenes.Drag(card, lane);
-				break;
-			}
+			PlayerCard played = Scenes.PlayACard(Scenes.Side(1));
+			if (played != null) Console.WriteLine("play " + played.GetCardDefinition().GetName());
 			EngineHost.RunUntil(() => EngineHost.ActiveScene != scene, 3f);
 			if (Time.time >= nextBoard && EngineHost.ActiveScene == scene) {
 				Console.WriteLine(Scenes.Board());

@@ -57,7 +57,7 @@ public class TurnPlayManager : PlayManager {
 		player.deck = opponentDeck;
 		player.isOpponent = true;
 		player.channelList = this.channelList;
-		player.userName="selvelio";
+		player.userName=GameManager.OPPONENT.Name;
 		newGameObject.name = "Player-" + (idx + 1);
 		player.Setup ();
 		playerList.Add( player );
@@ -139,6 +139,11 @@ public class TurnPlayManager : PlayManager {
 			Helper.Log( "unfreeze game");
 			applyIndicatorOverlay (0);
 			AudioUtils.Play( battleSound );
+		}
+		else {
+			PlayEvents.ResetEvents();
+			yield return StartCoroutine(AudioUtils.Fade( tickResolutionSound,FadeType.Out,2f ));
+			Application.LoadLevel("GameOver");
 		}
 	}
 

@@ -12,12 +12,7 @@ public class RealtimeMatchTests : MatchTest
 		int played = 0;
 
 		while (EngineHost.ActiveScene == "RealTime" && Time.time < 900f) {
-			PlayerCard card = Scenes.Hand(me).FirstOrDefault(c => c.dragger.enabled);
-			Channel lane = card == null ? null : Scenes.Lanes().FirstOrDefault(l => me.CheckIfOnOkChannel(card.GetCardDefinition(), l));
-			if (lane != null) {
-				Scenes.Drag(card, lane);
-				played++;
-			}
+			if (Scenes.PlayACard(me) != null) played++;
 			EngineHost.RunUntil(() => EngineHost.ActiveScene != "RealTime", 3f);
 		}
 
