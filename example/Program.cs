@@ -41,17 +41,40 @@ public static class Program
 		EngineHost.RunUntil(() => EngineHost.ActiveScene != "AppStart", 30f);
 		Print();
 		if (GameManager.PLAYFAB_USER == null) return 1;
+		if (EngineHost.ActiveScene != "MainMenu") {
+			Console.WriteLine("(the tutorial is skipped)");
+			Application.LoadLevel("MainMenu");
+			EngineHost.RunFrame();
+		}
 
-		GameManager.PLAYERDECKDEFINITION = GameManager.GetDecks()[0];
-		GameManager.OPPONENT = GameManager.GetOpponents()[0];
-		PlayMatch("RealTime");
+		Press("PlaySelection");
+		EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DeckDisplay>().Length > 0, 10f);
+		EngineHost.RunFrame();
+		DeckDisplay deck = UnityEngine.Object.FindObjectsOfType<DeckDisplay>().First();
+		PlayerDisplay opponent = UnityEngine.Object.FindObjectsOfType<PlayerDisplay>().First(p => !p.locked);
+		Console.WriteLine("decks: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<DeckDisplay>().Select(d => d.deckNameLabel.text)));
+		Console.WriteLine("opponents: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<PlayerDisplay>().Select(p => p.playerNameLabel.text + (p.locked ? " (locked)" : ""))));
+		Console.WriteLine("choose " + deck.deckDef.Name + " against " + opponent.playerDef.Name);
+		Scenes.Click(deck.gameObject);
+		Scenes.Click(opponent.gameObject);
+		EngineHost.RunUntil(() => EngineHost.ActiveScene != "PlaySelection", 10f);
+		PlayMatch(EngineHost.ActiveScene);
+		EngineHost.RunFrames(2);
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text.Length > 0)) Console.WriteLine(label.name + ": " + label.text);
 		return 0;
+	}
+
+	/// <summary>A press on the menu button that carries the message.</summary>
+	static void Press(string message)
+	{
+		UnityEngine.Object.FindObjectsOfType<MenuButton>().First(b => b.message == message).gameObject.SendMessage("OnPress", true);
+		EngineHost.RunFrames(2);
+		Console.WriteLine("scene: " + EngineHost.ActiveScene);
 	}
 
 	/// <summary>Plays the match scene: each few seconds the player drags an affordable card onto a lane with room.</summary>
 	static void PlayMatch(string scene)
 	{
-		Application.LoadLevel(scene);
 		EngineHost.RunFrames(2);
 		Console.WriteLine("scene: " + EngineHost.ActiveScene + ", " + GameManager.SCREENNAME + " against " + GameManager.OPPONENT.Name);
 		float nextBoard = Time.time + 15f;

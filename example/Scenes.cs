@@ -46,6 +46,7 @@ public static partial class Scenes
 		EngineHost.Scenes["AppStart"] = BuildAppStart;
 		EngineHost.Scenes["MainMenu"] = BuildMainMenu;
 		RegisterMatch();
+		RegisterMenus();
 	}
 
 	/// <summary>The AppStart objects that live across scenes once the game has started.</summary>
@@ -141,7 +142,12 @@ public static partial class Scenes
 	static void BuildMainMenu()
 	{
 		GameObject main = MainObject();
-		main.AddComponent<MenuHandler>();
+		MenuHandler menu = main.AddComponent<MenuHandler>();
+		foreach (string message in new[] { "PlaySelection", "Collection", "Store", "Leaderboard" }) {
+			MenuButton button = Add<MenuButton>(main, message + " Button");
+			button.menuHandler = menu;
+			button.message = message;
+		}
 		UserUtils user = Add<UserUtils>(main, "User");
 		user.gameObject.AddComponent<AudioSource>();
 		user.audioHandler = Transition(main);

@@ -273,7 +273,7 @@ public class PlayManager : MonoBehaviour {
 			// The winning level is recorded only for wins over a new, higher-level human opponent
 			// outside random PVP.
 			if(!GameManager.IS_ROBOT && GameManager.PLAY_MODE != GameMode.PVP_RANDOM && GameManager.OPPONENT.Level > GameManager.LAST_OPPONENT_LEVEL){
-				Helper.SetPreference(GameManager.PREFKEY_LAST_WINNING_LEVEL,1);
+				Helper.SetPreference(GameManager.PREFKEY_LAST_WINNING_LEVEL,GameManager.OPPONENT.Level);
 			}
 		}
 		if (gameOver) {

@@ -16,6 +16,8 @@ namespace PlayFab.Json
 
 	public class JsonArray : List<object>
 	{
+		public JsonArray() { }
+		public JsonArray(IEnumerable<object> items) : base(items) { }
 		public override string ToString() { return JsonWrapper.SerializeObject(this); }
 	}
 

@@ -298,6 +298,30 @@ namespace PlayFab
 				return Succeeded();
 			};
 
+			CloudScripts["getOwnedDeckDefinitions"] = (account, args, raw) => {
+				JsonArray decks = new JsonArray();
+				foreach (ItemInstance item in account.Inventory.Where(i => i.ItemClass == "Deck")) {
+					CatalogItem deck = CatalogItem(item.ItemId);
+					JsonObject data = (JsonObject)JsonWrapper.DeserializeObject(deck.CustomData);
+					decks.Add(new JsonObject { { "id", deck.ItemId }, { "name", deck.DisplayName }, { "description", deck.Description }, { "iconName", data["image"] }, { "jsonFileLocation", data["jsonFileLocation"] }, { "cards", null } });
+				}
+				if (account.ReadOnlyData.TryGetValue("decks", out string saved))
+					foreach (JsonObject deck in (JsonArray)JsonWrapper.DeserializeObject(saved))
+						decks.Add(new JsonObject { { "id", deck["id"] }, { "name", deck["name"] }, { "iconName", "deck_custom" },
+							{ "cards", new JsonArray(((JsonArray)deck["cards"]).Cast<JsonObject>().Select(c => new JsonObject { { "count", c["count"] }, { "card", CatalogItem((string)c["card"]) } })) } });
+				return decks;
+			};
+
+			CloudScripts["submitQuestEvent"] = (account, args, raw) => {
+				string questEvent = (string)args["questEvent"];
+				int count = (int)(ulong)args["count"];
+				account.QuestEvents[questEvent] = (account.QuestEvents.TryGetValue(questEvent, out int done) ? done : 0) + count;
+				JsonObject reward = (JsonObject)((JsonObject)Title["questRewards"])[questEvent];
+				int silver = (int)(ulong)reward["SL"] * count;
+				account.Currency["SL"] += silver;
+				return new JsonObject { { "silver", silver }, { "progress", account.QuestEvents[questEvent] } };
+			};
+
 			CloudScripts["updateUserStatus"] = (account, args, raw) => {
 				account.Online = (int)(ulong)args["online"];
 				account.Available = (int)(ulong)args["available"];

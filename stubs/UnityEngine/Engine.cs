@@ -108,6 +108,8 @@ namespace UnityEngine
 		internal static readonly List<Object> pendingDestroys = new List<Object>();
 		internal static readonly List<Tuple<float, MonoBehaviour, string>> invokes = new List<Tuple<float, MonoBehaviour, string>>();
 		internal static string pendingScene;
+		/// <summary>While a scene is being built, Awake and OnEnable wait until all its objects are wired, as in a scene file.</summary>
+		internal static bool loading;
 		internal static readonly List<Action> posted = new List<Action>();
 		private static readonly Dictionary<Tuple<Type, string, bool>, MethodInfo> methods = new Dictionary<Tuple<Type, string, bool>, MethodInfo>();
 
@@ -185,6 +187,7 @@ namespace UnityEngine
 
 		internal static void Enable(MonoBehaviour b)
 		{
+			if (loading) return;
 			if (!b.awoken) { b.awoken = true; Message(b, "Awake"); }
 			if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Message(b, "OnEnable");
 		}
@@ -408,7 +411,15 @@ namespace UnityEngine
 			foreach (GameObject g in objects.Where(o => o.IsLive && o.transform.parent == null && !o.persistent).ToList()) DestroyNow(g);
 			EngineHost.ActiveScene = scene;
 			EngineHost.LoadedScenes.Add(scene);
-			if (EngineHost.Scenes.TryGetValue(scene, out Action build)) build();
+			if (!EngineHost.Scenes.TryGetValue(scene, out Action build)) return;
+			loading = true;
+			try {
+				build();
+			} finally {
+				loading = false;
+			}
+			foreach (MonoBehaviour b in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+				if (!b.awoken && !b.destroyed && b.gameObject.activeInHierarchy) Enable(b);
 		}
 	}
 }
