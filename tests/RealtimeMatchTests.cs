@@ -211,3 +211,20 @@ public class RealtimeMatchTests : MatchTest
 		Assert.False(PVPMultiplayer.wait);
 	}
 }
+
+public class LevelProgressTests : MatchTest
+{
+	[Fact]
+	public void BeatingTheLevelTwoOpponentUnlocksLevelThree()
+	{
+		StartMatch();
+		GameManager.PREFKEY_LAST_WINNING_LEVEL = "test:LASTWINNINGLEVEL";
+		GameManager.LAST_OPPONENT_LEVEL = 1;
+		ai.CanPlay(false);
+		ai.playerHealth = -1;
+
+		Until(() => EngineHost.ActiveScene == "GameOver", 40f);
+
+		Assert.Equal(2, Helper.GetLastOpponentLevel());
+	}
+}
