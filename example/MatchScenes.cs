@@ -5,6 +5,7 @@ using UnityEngine;
 /// <summary>The match scenes (RealTime, TurnPlay) and their prefabs: players, lanes, cards and effects.</summary>
 public static partial class Scenes
 {
+	public static GameObject CardDetailPrefab, StrategyDetailPrefab;
 	public static GameObject PlayerPrefab, AIPrefab, LanePrefab, BattleLanePrefab, HandCardPrefab, SpecialCardPrefab, StrategyCardPrefab;
 
 	static void RegisterMatch()
@@ -44,6 +45,8 @@ public static partial class Scenes
 		strategyDetailCard.cardTypeLabel = Label(strategyDetail, "Type");
 		strategyDetailCard.iconTextureDetail = Add<UITexture>(strategyDetail, "Icon Detail");
 		Add<DestroyObjectOnClick>(strategyDetail, "Close").objToDestroy = strategyDetail;
+		CardDetailPrefab = detail;
+		StrategyDetailPrefab = strategyDetail;
 
 		StrategyCardPrefab = EngineHost.Prefab("StrategyCard");
 		Strategy<StrategyChannelCard>(StrategyCardPrefab, strategyDetail);

@@ -47,6 +47,7 @@ public static partial class Scenes
 		EngineHost.Scenes["MainMenu"] = BuildMainMenu;
 		RegisterMatch();
 		RegisterMenus();
+		RegisterCollection();
 	}
 
 	/// <summary>The AppStart objects that live across scenes once the game has started.</summary>

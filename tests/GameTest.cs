@@ -29,6 +29,21 @@ public abstract class GameTest
 		return account;
 	}
 
+	/// <summary>The account signed in as a launch with its stored session leaves it, with the photon manager up.</summary>
+	protected static PlayFabAccount SignIn(PlayFabAccount account)
+	{
+		PlayFabBackend.LoginWithEmailAddress(new PlayFab.ClientModels.LoginWithEmailAddressRequest { Email = account.Email, Password = "secret123" });
+		GameManager.FetchAndSetPlayFabUser(null, null);
+		Scenes.PhotonManager(true);
+		EngineHost.RunFrame();
+		return account;
+	}
+
+	protected static void Grant(PlayFabAccount account, string itemId, int copies)
+	{
+		for (int i = 0; i < copies; i++) PlayFabBackend.Grant(account, itemId);
+	}
+
 	protected static List<string> Messages() { return Scenes.Screen().Where(l => l.StartsWith("message: ")).Select(l => l.Substring(9)).ToList(); }
 
 	protected static void Frames(float seconds) { EngineHost.RunUntil(() => false, seconds); }

@@ -312,6 +312,39 @@ namespace PlayFab
 				return decks;
 			};
 
+			CloudScripts["getOwnedCards"] = (account, args, raw) =>
+				new JsonArray(account.Inventory.Where(i => i.ItemClass == "Card").GroupBy(i => i.ItemId).Select(g => {
+					CatalogItem card = CatalogItem(g.Key);
+					return (object)new JsonObject { { "id", card.ItemId }, { "cardData", card.CustomData }, { "count", g.Count() }, { "description", card.Description } };
+				}));
+
+			CloudScripts["saveDeck"] = (account, args, raw) => {
+				JsonArray decks = account.ReadOnlyData.TryGetValue("decks", out string saved) ? (JsonArray)JsonWrapper.DeserializeObject(saved) : new JsonArray();
+				string id = args.ContainsKey("id") && args["id"] != null ? (string)args["id"] : "deck-" + (nextId++);
+				decks.RemoveAll(d => (string)((JsonObject)d)["id"] == id);
+				decks.Add(new JsonObject { { "id", id }, { "name", args["name"] }, { "cards", args["cards"] } });
+				account.ReadOnlyData["decks"] = decks.ToString();
+				return new JsonObject { { "succeeded", true }, { "id", id } };
+			};
+
+			CloudScripts["deleteDeck"] = (account, args, raw) => {
+				JsonArray decks = (JsonArray)JsonWrapper.DeserializeObject(account.ReadOnlyData["decks"]);
+				decks.RemoveAll(d => (string)((JsonObject)d)["id"] == (string)args["id"]);
+				account.ReadOnlyData["decks"] = decks.ToString();
+				return Succeeded();
+			};
+
+			CloudScripts["craftCards"] = (account, args, raw) => {
+				List<ItemInstance> taken = new List<ItemInstance>();
+				foreach (string cardId in (JsonArray)args["cards"]) {
+					ItemInstance instance = account.Inventory.FirstOrDefault(i => i.ItemId == cardId && !taken.Contains(i));
+					if (instance == null) throw new PlayFabException(PlayFabErrorCode.ItemNotFound, "Card not owned: " + cardId);
+					taken.Add(instance);
+				}
+				account.Inventory.RemoveAll(taken.Contains);
+				return Succeeded();
+			};
+
 			CloudScripts["submitQuestEvent"] = (account, args, raw) => {
 				string questEvent = (string)args["questEvent"];
 				int count = (int)(ulong)args["count"];

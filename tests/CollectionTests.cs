@@ -1,0 +1,198 @@
+using System.Linq;
+using PlayFab;
+using UnityEngine;
+using Xunit;
+
+public class CollectionTests : GameTest
+{
+	PlayFabAccount account;
+	CollectionBrowser browser;
+	DeckCardList list;
+
+	void OpenCollection(string scene = "DeckBuilder", int pageSize = 18)
+	{
+		Application.LoadLevel(scene);
+		EngineHost.RunFrame();
+		browser = Find<CollectionBrowser>();
+		browser.pageSize = pageSize;
+		list = browser.cardList;
+		Until(() => Find<Loading>() == null && Scenes.Page().Count > 0);
+	}
+
+	void OwnCards(params string[] cards)
+	{
+		account = SignIn(Account());
+		foreach (string card in cards) Grant(account, card, 1);
+		Helper.SetPreference(GameManager.PREFKEY_CLAIMED_STARTER_BUNDLE, 1);
+	}
+
+	static string Count(BrowsedCard card) { return card.transform.Find("Counter/Count").GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void TheCollectionShowsEachOwnedCardOnceWithItsCount()
+	{
+		account = SignIn(Account());
+		OpenCollection();
+
+		Assert.True(account.StarterBundleClaimed);
+		Assert.Equal(1, PlayerPrefs.GetInt(GameManager.PREFKEY_CLAIMED_STARTER_BUNDLE));
+		Assert.Equal(17, Scenes.Page().Count);
+		Assert.Single(Scenes.Page(), c => c.GetId() == "fire_imp");
+		Assert.Equal("1", Count(Scenes.Browsed("fire_imp")));
+		Assert.DoesNotContain(Scenes.Page(), c => c.GetId() == "energy_well");
+	}
+
+	[Fact]
+	public void PagesAndFiltersNarrowTheCollection()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_drake", "fire_lord", "water_sprite", "inferno", "tempest", "gale_witch");
+		OpenCollection(pageSize: 3);
+		Assert.Equal("2", Count(Scenes.Browsed("fire_imp")));
+		Assert.Equal(3, Scenes.Page().Count);
+		Assert.False(browser.prevButton.activeSelf);
+
+		browser.NextPage();
+		browser.NextPage();
+		Assert.Single(Scenes.Page());
+		Assert.False(browser.nextButton.activeSelf);
+		browser.PrevPage();
+		Assert.Equal(3, Scenes.Page().Count);
+
+		browser.typeSelector.value = "Combos";
+		browser.OnValueChange();
+		Assert.Equal(new[] { "inferno", "tempest" }, Scenes.Page().Select(c => c.GetId()).OrderBy(id => id));
+		Assert.Equal("Type: Combos", browser.typeSelected.text);
+
+		browser.typeSelector.value = "Battlecards";
+		browser.raritySelector.value = "Rare";
+		browser.OnValueChange();
+		Assert.Equal(new[] { "fire_drake", "gale_witch" }, Scenes.Page().Select(c => c.GetId()).OrderBy(id => id));
+
+		browser.seriesSelector.value = "Skies";
+		browser.OnValueChange();
+		Assert.Equal(new[] { "gale_witch" }, Scenes.Page().Select(c => c.GetId()));
+	}
+
+	[Fact]
+	public void ADoubleClickOpensTheCardDetail()
+	{
+		OwnCards("fire_drake", "inferno");
+		OpenCollection();
+
+		Scenes.Browsed("fire_drake").gameObject.SendMessage("OnDoubleClick");
+		Scenes.Browsed("inferno").gameObject.SendMessage("OnDoubleClick");
+		EngineHost.RunFrame();
+
+		DetailCard detail = Find<DetailCard>();
+		Assert.Equal("Energy Cost: 4", detail.costText.text);
+		Assert.Equal("[b]Charging[/b]", detail.displayTable.GetComponentInChildren<AbilityDisplay>().abilityName.text);
+		Assert.Equal("Attack: 6", Find<StrategyDetailCard>().attackLabel.text);
+	}
+
+	[Fact]
+	public void APlayerBuildsSavesReopensAndDeletesADeck()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_drake", "inferno");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		Scenes.Click(Scenes.Browsed("inferno").gameObject);
+		Assert.Equal("0", Count(Scenes.Browsed("fire_imp")));
+		Assert.Equal(2, list.cardGrid.transform.childCount);
+
+		list.transform.Find("Cards/fire_imp").SendMessage("OnClick");
+		Frames(0.5f);
+		Assert.Equal("1", Count(Scenes.Browsed("fire_imp")));
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		list.deckName.value = "Blaze";
+		list.SaveDeck();
+		Frames(0.5f);
+
+		Assert.Contains("\"name\":\"Blaze\"", account.ReadOnlyData["decks"]);
+		DeckListItem row = browser.deckList.decks.Single();
+		Assert.Equal("Blaze", row.nameLabel.text);
+		Assert.True(browser.deckList.gameObject.activeSelf);
+
+		Scenes.Click(row.gameObject);
+		Assert.Equal("Blaze", list.deckName.value);
+		Assert.Equal("0", Count(Scenes.Browsed("fire_imp")));
+		list.DeleteDeck();
+		Frames(0.5f);
+
+		Assert.Empty(browser.deckList.decks);
+		Assert.False(browser.IsDeckSaved(row.deckId));
+		Assert.Equal("[]", account.ReadOnlyData["decks"]);
+	}
+
+	[Fact]
+	public void ASavedDeckIsOfferedInThePlaySelection()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_drake", "inferno");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		list.deckName.value = "Blaze";
+		list.SaveDeck();
+		Frames(0.5f);
+
+		Application.LoadLevel("PlaySelection");
+		Until(() => Object.FindObjectsOfType<DeckDisplay>().Length > 0);
+
+		Assert.Equal("Blaze", Object.FindObjectsOfType<DeckDisplay>().Single().deckDef.Name);
+	}
+
+	[Fact]
+	public void ACardOverTheDuplicateLimitIsRefused()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_imp");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		for (int i = 0; i < 3; i++) Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		Assert.Equal(0.4f, Scenes.Browsed("fire_imp").GetComponentInChildren<UILabel>().alpha);
+
+		list.AddCard(Scenes.Browsed("fire_imp"));
+
+		Assert.Contains("A deck can hold at most 3 copies of a card.", Messages());
+		Assert.Equal("1", Count(Scenes.Browsed("fire_imp")));
+	}
+
+	[Fact]
+	public void AUniqueComboCardIsRefusedTwice()
+	{
+		OwnCards("trinity", "trinity");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		Scenes.Click(Scenes.Browsed("trinity").gameObject);
+
+		list.AddCard(Scenes.Browsed("trinity"));
+
+		Assert.Contains("Trinity - Combo can be in a deck only once.", Messages());
+	}
+
+	[Fact]
+	public void ACardOverItsCategoryCountIsRefused()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake", "fire_drake", "ash_walker", "ash_walker", "ash_walker");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		foreach (string id in new[] { "fire_imp", "fire_drake", "ash_walker" })
+			for (int i = 0; i < 3; i++) list.AddCard(Scenes.Browsed(id));
+
+		Assert.Equal(new[] { "A deck can hold at most 8 Fire cards." }, Messages());
+		Assert.Equal("1", Count(Scenes.Browsed("ash_walker")));
+	}
+
+	[Fact]
+	public void NoMoreCopiesThanOwnedJoinTheDeck()
+	{
+		OwnCards("fire_imp");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+
+		list.AddCard(Scenes.Browsed("fire_imp"));
+
+		Assert.Contains("You have no more copies of Fire Imp.", Messages());
+	}
+}
