@@ -26,6 +26,13 @@ public static partial class Scenes
 
 		EngineHost.Scenes["DeckBuilder"] = () => BuildCollection(false);
 		EngineHost.Scenes["Crafting"] = () => BuildCollection(true);
+		EngineHost.Scenes["Crafting Tutorial"] = () => {
+			CollectionBrowser browser = BuildCollection(true);
+			CraftingTutorialLoader tutorial = Add<CraftingTutorialLoader>(browser.gameObject, "Tutorial");
+			tutorial.messageLabel = Label(tutorial.gameObject, "Message");
+			tutorial.focusObject1 = Obj("Focus", tutorial.gameObject);
+			tutorial.focusObject1.SetActive(false);
+		};
 	}
 
 	static UIPopupList Filter(GameObject parent, string name, params string[] items)

@@ -54,6 +54,7 @@ public static partial class Scenes
 	public static void Persistent()
 	{
 		if (GameObject.Find("Atlas Cache") == null) Obj("Atlas Cache").AddComponent<AtlasCache>();
+		if (GameObject.Find("IAP Manager") == null) Obj("IAP Manager").AddComponent<IAPManager>();
 		if (GameObject.Find("Resource Manager") != null) return;
 		GameObject resources = Obj("Resource Manager");
 		resources.AddComponent<AudioSource>();

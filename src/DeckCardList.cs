@@ -122,10 +122,13 @@ public class DeckCardList : MonoBehaviour
     private void Clear()
     {
         NGUITools.DestroyChildren(cardGrid.transform);
+        foreach (BrowsedCard card in cards.Values)
+        {
+            card.Reset();
+        }
         counts.Clear();
         cards.Clear();
         rows.Clear();
-        collectionBrowser.Reset();
     }
 
     public void NewDeck()
@@ -134,6 +137,7 @@ public class DeckCardList : MonoBehaviour
         crafting = false;
         deckId = null;
         deckName.value = "New Deck";
+        collectionBrowser.UpdateValidCards();
     }
 
     public void LoadDeck(string id, string name, List<CollectionBrowser.NamedDeckItem> deckCards)
@@ -154,7 +158,7 @@ public class DeckCardList : MonoBehaviour
     {
         Clear();
         crafting = true;
-        Changed();
+        selectedCardsLabel.text = "Selected Cards:0";
     }
 
     public void CheckIfCraftingIsAllowed()
