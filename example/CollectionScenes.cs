@@ -97,6 +97,7 @@ public static partial class Scenes
 		BoosterPackOpener packs = Add<BoosterPackOpener>(main, "Pack Menu");
 		packs.openButton = browser.openPacksButton;
 		packs.closePackOpenerButton = Obj("Close Packs", packs.gameObject);
+		packs.closePackOpenerButton.SetActive(false);
 		packs.packCountLabel = Label(packs.gameObject, "Pack Count");
 		packs.msgWindowPrefab = MsgWindowPrefab;
 		packs.packOpener = Obj("Pack Opener", packs.gameObject);

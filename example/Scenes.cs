@@ -48,6 +48,7 @@ public static partial class Scenes
 		RegisterMatch();
 		RegisterMenus();
 		RegisterCollection();
+		EngineHost.Scenes["Store"] = BuildStore;
 	}
 
 	/// <summary>The AppStart objects that live across scenes once the game has started.</summary>

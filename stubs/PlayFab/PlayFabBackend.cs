@@ -253,6 +253,17 @@ namespace PlayFab
 			return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result == null ? null : JsonWrapper.DeserializeObject(JsonWrapper.SerializeObject(result)) };
 		}
 
+		/// <summary>The random source of booster pack draws; a test may seed it.</summary>
+		public static Random Drops = new Random();
+
+		private static JsonObject OpenPack(PlayFabAccount account, ItemInstance pack, IEnumerable<string> cards)
+		{
+			pack.RemainingUses = (pack.RemainingUses ?? 1) - 1;
+			if (pack.RemainingUses <= 0) account.Inventory.Remove(pack);
+			JsonArray contents = new JsonArray(cards.Select(id => { Grant(account, id); return (object)CatalogItem(id); }));
+			return new JsonObject { { "succeeded", true }, { "boosterContents", contents } };
+		}
+
 		public static JsonObject Failed(string message)
 		{
 			return new JsonObject { { "succeeded", false }, { "error", new JsonObject { { "message", message } } } };
@@ -343,6 +354,20 @@ namespace PlayFab
 				}
 				account.Inventory.RemoveAll(taken.Contains);
 				return Succeeded();
+			};
+
+			CloudScripts["openBoosterPack"] = (account, args, raw) => {
+				ItemInstance pack = account.Inventory.FirstOrDefault(i => i.ItemInstanceId == (string)args["packInstanceId"]);
+				if (pack == null) return Failed("That booster pack is not yours to open.");
+				JsonObject table = (JsonObject)Title["boosterPack"];
+				JsonArray drops = (JsonArray)table["drops"];
+				return OpenPack(account, pack, Enumerable.Range(0, (int)(ulong)table["size"]).Select(i => (string)drops[Drops.Next(drops.Count)]));
+			};
+
+			CloudScripts["openTutorialBoosterPack"] = (account, args, raw) => {
+				ItemInstance pack = account.Inventory.FirstOrDefault(i => i.ItemClass == "TutorialBoosterPack");
+				if (pack == null) return Failed("The tutorial pack was already opened.");
+				return OpenPack(account, pack, ((JsonArray)Title["tutorialPack"]).Cast<string>());
 			};
 
 			CloudScripts["submitQuestEvent"] = (account, args, raw) => {
