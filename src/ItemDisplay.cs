@@ -71,5 +71,11 @@ public class ItemDisplay : MonoBehaviour
         });
     }
 
-    public void PerformGoldPurchase(string productId) { }
+    public void PerformGoldPurchase(string productId)
+    {
+        IAPManager.Instance.BuyGold(productId, PurchaseSuccess, (reason) =>
+        {
+            Helper.ShowMessage(mainRoot, msgWindowPrefab, "The purchase did not go through: " + reason);
+        });
+    }
 }

@@ -21,7 +21,7 @@ public class WalletUtils : MonoBehaviour
 
     public void AddSilver(int silver)
     {
-        if (GameManager.USERWALLET == null) { GetUserWallet(); }
+        if (GameManager.USERWALLET == null) { StartCoroutine(GetUserWallet()); }
         var request = new ExecuteCloudScriptRequest()
         {
             FunctionName = "addCurrency",
@@ -49,7 +49,7 @@ public class WalletUtils : MonoBehaviour
 
     public void DeductSilver(int silver)
     {
-        if (GameManager.USERWALLET == null) { GetUserWallet(); }
+        if (GameManager.USERWALLET == null) { StartCoroutine(GetUserWallet()); }
         var request = new ExecuteCloudScriptRequest()
         {
             FunctionName = "deductCurrency",
@@ -77,7 +77,7 @@ public class WalletUtils : MonoBehaviour
 
     public void AddGold(int gold)
     {
-        if (GameManager.USERWALLET == null) { GetUserWallet(); }
+        if (GameManager.USERWALLET == null) { StartCoroutine(GetUserWallet()); }
         var request = new ExecuteCloudScriptRequest()
         {
             FunctionName = "addCurrency",

@@ -370,6 +370,14 @@ namespace PlayFab
 				return OpenPack(account, pack, ((JsonArray)Title["tutorialPack"]).Cast<string>());
 			};
 
+			CloudScripts["getRandomDeckLevel"] = (account, args, raw) => {
+				if (!((JsonObject)Title["deckLevels"]).TryGetValue(args["deckLevel"].ToString(), out object decks)) return Failed("There is no deck of that level.");
+				JsonArray ids = (JsonArray)decks;
+				JsonObject result = Succeeded();
+				result["deck"] = CatalogItem((string)ids[Drops.Next(ids.Count)]);
+				return result;
+			};
+
 			CloudScripts["submitQuestEvent"] = (account, args, raw) => {
 				string questEvent = (string)args["questEvent"];
 				int count = (int)(ulong)args["count"];
