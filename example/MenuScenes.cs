@@ -38,6 +38,7 @@ public static partial class Scenes
 	{
 		Persistent();
 		GameObject main = MainObject();
+		Obj("Ads", main).AddComponent<AdManager>();
 		PlaySelection selection = main.AddComponent<PlaySelection>();
 		selection.audioHandler = Transition(main);
 		selection.baseButton = Obj("Base Button", main);

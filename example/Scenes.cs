@@ -49,6 +49,7 @@ public static partial class Scenes
 		RegisterMenus();
 		RegisterCollection();
 		EngineHost.Scenes["Store"] = BuildStore;
+		EngineHost.Scenes["Leaderboard"] = BuildLeaderboard;
 	}
 
 	/// <summary>The AppStart objects that live across scenes once the game has started.</summary>
@@ -151,9 +152,39 @@ public static partial class Scenes
 			button.menuHandler = menu;
 			button.message = message;
 		}
+		NewsManager news = Add<NewsManager>(main, "News");
+		news.msgWindowPrefab = MsgWindowPrefab;
+		news.loaderPrefab = LoaderPrefab;
+		news.newsBrowser = Obj("News Browser", news.gameObject);
+		news.itemTable = Add<UITable>(news.newsBrowser, "Items");
+		news.newsItemPrefab = EngineHost.Prefab("NewsItem");
+		NewsItemDisplay item = news.newsItemPrefab.AddComponent<NewsItemDisplay>();
+		item.title = Label(news.newsItemPrefab, "Title");
+		item.desc = Label(news.newsItemPrefab, "Desc");
+		item.image = Add<UITexture>(news.newsItemPrefab, "Image");
 		UserUtils user = Add<UserUtils>(main, "User");
 		user.gameObject.AddComponent<AudioSource>();
 		user.audioHandler = Transition(main);
+	}
+
+	static void BuildLeaderboard()
+	{
+		GameObject main = MainObject();
+		main.AddComponent<MenuHandler>();
+		LeaderboardBrowser browser = main.AddComponent<LeaderboardBrowser>();
+		browser.msgWindowPrefab = MsgWindowPrefab;
+		browser.loaderPrefab = LoaderPrefab;
+		browser.listTable = Add<UITable>(main, "List");
+		browser.leaderboardButton = Add<UIButton>(main, "Leaderboard Button");
+		browser.tournamentButton = Add<UIButton>(main, "Tournament Button");
+		browser.firstTourneyTagline = Label(main, "Tagline 1");
+		browser.secondTourneyTagline = Label(main, "Tagline 2");
+		GameObject row = EngineHost.Prefab("LeaderboardRow");
+		LeaderboardItemDisplay display = row.AddComponent<LeaderboardItemDisplay>();
+		display.rank = Label(row, "Rank");
+		display.playername = Label(row, "Name");
+		display.value = Label(row, "Value");
+		browser.pointsLBListItemPrefab = row;
 	}
 
 	/// <summary>What the screen shows: the scene, open message windows and prompts.</summary>

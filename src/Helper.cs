@@ -232,9 +232,7 @@ public class Helper {
 
 			// ADs
 			JsonObject ads = (JsonObject)obj["ads"];
-			// This overwrites the value read from dev_env, so from here on IS_DEV_MODE follows
-			// ads.enabled; the PlayFab id above was already picked with the earlier value.
-			Config.IS_DEV_MODE = (bool)ads["enabled"];
+			Config.ADS_ENABLED = (bool)ads["enabled"];
 			Config.ADID_INT_ANDROID = (string)ads["int_android_id"];
 			Config.ADID_INT_IOS = (string)ads["int_ios_id"];
 			Config.MIN_NUM_PLAY_LOADS = (int)((ulong)ads["min_num_play_loads"]);

@@ -17,6 +17,8 @@ public abstract class GameTest
 		PlayFabBackend.Reset();
 		GameManager.ClearCurrentUser();
 		GameManager.PLAY_MODE = GameMode.REALTIME;
+		GameManager.NUM_OF_PLAY_LOADS = 0;
+		AdManager.Instance = null;
 		if (!GameManager.CONFIG_LOADED) new GameObject("App").AddComponent<AppManager>();
 	}
 

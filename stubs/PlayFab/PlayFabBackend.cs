@@ -378,6 +378,12 @@ namespace PlayFab
 				return result;
 			};
 
+			CloudScripts["getNews"] = (account, args, raw) => {
+				DateTime after = args.ContainsKey("initReleaseDate") ? DateTime.Parse((string)args["initReleaseDate"]).ToUniversalTime() : DateTime.MinValue;
+				return new JsonArray(((JsonArray)Title["news"]).Cast<JsonObject>()
+					.Where(n => DateTime.Parse((string)((JsonObject)JsonWrapper.DeserializeObject((string)n["Body"]))["releasedAt"]).ToUniversalTime() > after));
+			};
+
 			CloudScripts["submitQuestEvent"] = (account, args, raw) => {
 				string questEvent = (string)args["questEvent"];
 				int count = (int)(ulong)args["count"];
