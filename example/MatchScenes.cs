@@ -91,6 +91,8 @@ public static partial class Scenes
 
 		EngineHost.Scenes["RealTime"] = () => BuildMatch<PlayManager>();
 		EngineHost.Scenes["TurnPlay"] = BuildTurnPlay;
+		EngineHost.Scenes["PvPRealtime"] = BuildPvp;
+		NetworkPlayer(blank);
 	}
 
 	static void DragCopy<T>(string path) where T : UIDragDropItem
@@ -127,6 +129,40 @@ public static partial class Scenes
 		c.cardComboDescLabel = Label(card, "Combo");
 		c.strategyDetailPrefab = detail;
 		return c;
+	}
+
+	static GameObject PlayerDisplay(string name)
+	{
+		GameObject display = EngineHost.Prefab(name);
+		Add<UIGrid>(display, "HandCardsGrid");
+		GameObject sprite = Obj("Sprite", Obj("Display", display));
+		foreach (string label in new[] { "Power", "Coins", "Name" }) Label(sprite, label);
+		Sprite(sprite, "Progress");
+		Label(Add<UIButton>(sprite, "Redraw").gameObject, "Label");
+		return display;
+	}
+
+	/// <summary>The prefab PhotonNetwork.Instantiate makes for each side of an online match.</summary>
+	static void NetworkPlayer(GameObject blank)
+	{
+		GameObject go = EngineHost.Prefab("NetworkPlayer", "NetworkPlayer");
+		PVPPlayer player = go.AddComponent<PVPPlayer>();
+		player.photonView = go.AddComponent<PhotonView>();
+		player.playerDisplayPrefab = PlayerDisplay("Player Display");
+		player.opponentDisplayPrefab = PlayerDisplay("Opponent Display");
+		player.opponentMovePositionObject = Obj("Opponent Move", go);
+		player.cardPrefab = HandCardPrefab;
+		player.specialCardPrefab = SpecialCardPrefab;
+		player.coinTimer = go.AddComponent<Timer>();
+		player.coinTimer.message = "DoCoinCheck";
+		player.attackEffect = blank;
+	}
+
+	static void BuildPvp()
+	{
+		PVPRealtimePlayManager manager = BuildMatch<PVPRealtimePlayManager>();
+		manager.battleChannel = NGUITools.AddChild(manager.gameObject, BattleLanePrefab).GetComponent<BattleChannel>();
+		manager.quitCancelObject = Obj("Quit Cancel", manager.quitter);
 	}
 
 	static void BuildTurnPlay()
@@ -235,7 +271,7 @@ public static partial class Scenes
 	public static PlayerCard PlayACard(Player player)
 	{
 		foreach (PlayerCard card in Hand(player).Where(c => c.dragger.enabled)) {
-			Channel lane = Lanes().Cast<Channel>().Concat(Object.FindObjectsOfType<BattleChannel>()).FirstOrDefault(l => player.CheckIfOnOkChannel(card.GetCardDefinition(), l));
+			Channel lane = player.channelList.FirstOrDefault(l => player.CheckIfOnOkChannel(card.GetCardDefinition(), l));
 			if (lane == null) continue;
 			Drag(card, lane);
 			return card;

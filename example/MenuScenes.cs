@@ -76,6 +76,7 @@ public static partial class Scenes
 		GameObject pvp = Obj("PVP Selection", main);
 		pvp.SetActive(false);
 		PvpSelection pvpSelection = pvp.AddComponent<PvpSelection>();
+		pvpSelection.statusLabel = Label(pvp, "Status");
 
 		players.deckSelector = deckSelection;
 		players.aiSelector = ai;

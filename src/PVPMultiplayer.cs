@@ -22,6 +22,8 @@ public class PVPMultiplayer : PhotonUtils
     public bool rejectOtherChallenges;
     public bool isDeckSelected;
 
+    public bool opponentJoined;
+
     public event Action OnWaitingToJoin;
     public event Action<float> OnTimerValue;
 
@@ -29,6 +31,42 @@ public class PVPMultiplayer : PhotonUtils
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// Looks for a random opponent: joins an open room, or makes one and waits in it.
+    /// </summary>
+    public void FindRandomOpponent()
+    {
+        opponentJoined = false;
+        PhotonNetwork.playerName = GameManager.SCREENNAME;
+        if (!PhotonNetwork.connected)
+        {
+            PhotonNetwork.ConnectUsingSettings(GameManager.PHOTON_GAME_VERSION);
+        }
+        if (PhotonNetwork.room != null)
+        {
+            PhotonNetwork.LeaveRoom();
+        }
+        PhotonNetwork.JoinRandomRoom();
+    }
+
+    public override void OnPhotonRandomJoinFailed()
+    {
+        base.OnPhotonRandomJoinFailed();
+        PhotonNetwork.CreateRoom(null, new RoomOptions { MaxPlayers = 2 }, null);
+    }
+
+    new void OnJoinedRoom()
+    {
+        base.OnJoinedRoom();
+        opponentJoined = PhotonNetwork.room.playerCount > 1;
+    }
+
+    void OnPhotonPlayerConnected(PhotonPlayer player)
+    {
+        base.OnPhotonPlayerConnected();
+        opponentJoined = true;
     }
 
     public void StartGame() { }
@@ -48,7 +86,11 @@ public class PVPMultiplayer : PhotonUtils
         playerJoined = null;
     }
     public void DeckSelected(bool selected) { }
-    public void LeaveCurrentRoom(string friendId) { }
+    public void LeaveCurrentRoom(string friendId)
+    {
+        opponentJoined = false;
+        PhotonNetwork.LeaveRoom();
+    }
     public void GameEnd() { }
 
     /// <summary>

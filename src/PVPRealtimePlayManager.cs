@@ -172,7 +172,7 @@ public class PVPRealtimePlayManager : PlayManager {
 		UnityEngine.Analytics.Analytics.CustomEvent(modeToSendAnalytics+":Ready");
 	}
 
-	protected virtual void SendAnalyticsData( Dictionary<string,object> resultData) {
+	protected override void SendAnalyticsData( Dictionary<string,object> resultData) {
 		if(PhotonNetwork.isMasterClient) {
 			UnityEngine.Analytics.Experimental.AnalyticsEvent.GameOver(modeToSendAnalytics, resultData);
 		}

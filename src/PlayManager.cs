@@ -68,8 +68,8 @@ public class PlayManager : MonoBehaviour {
 		int idx = 0;
 		newGameObject = NGUITools.AddChild( this.gameObject, playerPrefab );
 		player = newGameObject.GetComponent<Player>();
-		// channelList is still null at this point, because the lanes are created later. Line 340
-		// reassigns the list for player2 only.
+		// channelList is still null at this point, because the lanes are created later; both
+		// players get the list once the lanes exist.
 		player.channelList = this.channelList;
 		player.userName=GameManager.SCREENNAME;
 		newGameObject.name = "Player-" + (idx + 1);
@@ -124,6 +124,7 @@ public class PlayManager : MonoBehaviour {
             battleChannel.InitializeChannelPlayer(player2);
 			channelList.Add( battleChannel );	
 		}
+		player1.channelList = channelList;
 		player2.channelList = channelList;
 		ToggleAdvancedDetails ();
 		AudioUtils.Play( battleSound );

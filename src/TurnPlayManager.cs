@@ -35,7 +35,7 @@ public class TurnPlayManager : PlayManager {
 		int idx = 0;
 		newGameObject = NGUITools.AddChild( this.gameObject, playerPrefab );
 		player = newGameObject.GetComponent<Player>();
-		// channelList is still null here, so the real list is given to player2 only, at line 603.
+		// channelList is still null here; both players get the real list once the lanes exist.
 		player.channelList = this.channelList;
 		player.userName=GameManager.SCREENNAME;
 		newGameObject.name = "Player-" + (idx + 1);
@@ -88,6 +88,7 @@ public class TurnPlayManager : PlayManager {
 
 		channelList.Add( battleChannel );	
 		
+		player1.channelList = channelList;
 		player2.channelList = channelList;
 		ToggleAdvancedDetails ();
 		AudioUtils.Play( battleSound );

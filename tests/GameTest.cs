@@ -19,6 +19,11 @@ public abstract class GameTest
 		GameManager.PLAY_MODE = GameMode.REALTIME;
 		GameManager.NUM_OF_PLAY_LOADS = 0;
 		AdManager.Instance = null;
+		UnityEngine.Random.InitState(1);
+		PlayFabBackend.Drops = new System.Random(1);
+		PhotonNetwork.LeaveRoom();
+		PhotonNetwork.Rooms.Clear();
+		PhotonNetwork.SentRPCs.Clear();
 		if (!GameManager.CONFIG_LOADED) new GameObject("App").AddComponent<AppManager>();
 	}
 

@@ -68,6 +68,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 {
 	public bool isMine = true;
 	public int viewID;
+	public PhotonPlayer owner;
 
 	/// <summary>Calls to others are kept for the host side to read as the remote client would receive them.</summary>
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
@@ -96,14 +97,11 @@ public static class PhotonNetwork
 	public static bool inRoom { get { return room != null; } }
 	public static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => !p.isLocal).ToArray(); } }
 
+	/// <summary>A PUN callback to every active object, as PUN sends them.</summary>
 	internal static void Broadcast(string message, object argument = null)
 	{
-		foreach (GameObject go in Engine_LiveRoots()) go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
-	}
-
-	internal static IEnumerable<GameObject> Engine_LiveRoots()
-	{
-		return UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>().Select(b => b.gameObject).Distinct().ToList();
+		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<UnityEngine.MonoBehaviour>().Select(b => b.gameObject).Distinct().ToList())
+			go.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public static bool ConnectUsingSettings(string version)
@@ -175,8 +173,84 @@ public static class PhotonNetwork
 		GameObject prefab = Resources.Load<GameObject>(prefabName);
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
 		PhotonView view = go.GetComponent<PhotonView>();
-		if (view != null) { view.viewID = nextViewId++; view.isMine = true; }
+		if (view != null) { view.viewID = nextViewId++; view.isMine = true; view.owner = player; }
 		Views.Add(go);
 		return go;
+	}
+}
+
+/// <summary>
+/// The host side of the room stand-in (not a PUN name): a remote player joins, instantiates its
+/// network objects, sends its RPCs and stream values, and leaves; the local side's stream is read.
+/// </summary>
+public static class PhotonHost
+{
+	private static int nextId = 2;
+
+	public static PhotonPlayer RemoteJoins(string name)
+	{
+		PhotonPlayer remote = new PhotonPlayer(name, nextId++, false);
+		PhotonNetwork.room.players.Add(remote);
+		PhotonNetwork.Broadcast("OnPhotonPlayerConnected", remote);
+		return remote;
+	}
+
+	/// <summary>A room made by a remote player, for the local client to join.</summary>
+	public static Room RemoteCreatesRoom(string roomName, string playerName)
+	{
+		Room room = new Room { Name = roomName, MaxPlayers = 2 };
+		room.players.Add(new PhotonPlayer(playerName, nextId++, false));
+		PhotonNetwork.Rooms.Add(room);
+		return room;
+	}
+
+	public static void RemoteLeaves(PhotonPlayer remote)
+	{
+		PhotonNetwork.room.players.Remove(remote);
+		PhotonNetwork.Broadcast("OnPhotonPlayerDisconnected", remote);
+	}
+
+	public static GameObject RemoteInstantiate(string prefabName, PhotonPlayer owner)
+	{
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
+		PhotonView view = go.GetComponent<PhotonView>();
+		view.isMine = false;
+		view.owner = owner;
+		return go;
+	}
+
+	/// <summary>Runs an RPC the remote player sent to its object here; an iterator RPC runs as a coroutine.</summary>
+	public static void RemoteRPC(GameObject target, string method, params object[] args)
+	{
+		PhotonView view = target.GetComponent<PhotonView>();
+		object[] full = args.Concat(new object[] { new PhotonMessageInfo(view.owner, PhotonNetwork.time) }).ToArray();
+		Call(target, method, full);
+	}
+
+	/// <summary>What the object writes to the stream this tick.</summary>
+	public static List<object> Write(GameObject target)
+	{
+		PhotonStream stream = new PhotonStream(true, null);
+		Call(target, "OnPhotonSerializeView", new object[] { stream, new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time) });
+		return stream.ToList();
+	}
+
+	/// <summary>Hands the object the values the remote side wrote.</summary>
+	public static void Read(GameObject target, PhotonPlayer sender, params object[] values)
+	{
+		Call(target, "OnPhotonSerializeView", new object[] { new PhotonStream(false, values), new PhotonMessageInfo(sender, PhotonNetwork.time) });
+	}
+
+	private static void Call(GameObject target, string method, object[] args)
+	{
+		foreach (UnityEngine.MonoBehaviour b in target.GetComponents<UnityEngine.MonoBehaviour>()) {
+			for (Type t = b.GetType(); t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType) {
+				System.Reflection.MethodInfo m = t.GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+				if (m == null || m.GetParameters().Length != args.Length) continue;
+				object result = m.Invoke(b, args);
+				if (result is System.Collections.IEnumerator routine) b.StartCoroutine(routine);
+				break;
+			}
+		}
 	}
 }
