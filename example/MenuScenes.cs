@@ -48,6 +48,7 @@ public static partial class Scenes
 		players.multiplayer = Obj("Multiplayer", main);
 		players.multiplayer.SetActive(false);
 		players.startGameButton = Add<UIButton>(main, "Start Game");
+		players.startGameButton.gameObject.AddComponent<BeginMatch>();
 
 		GameObject decks = Obj("Deck Selection", main);
 		decks.SetActive(false);
@@ -78,11 +79,57 @@ public static partial class Scenes
 		PvpSelection pvpSelection = pvp.AddComponent<PvpSelection>();
 		pvpSelection.statusLabel = Label(pvp, "Status");
 
+		FBController facebook = Add<FBController>(main, "Facebook");
+		facebook.deckSelector = decks;
+		facebook.msgWindowPrefab = MsgWindowPrefab;
+		facebook.friendsPanel = FriendsPanel(main, players, deckSelection, selection, facebook);
+
 		players.deckSelector = deckSelection;
 		players.aiSelector = ai;
 		players.pvpSelector = pvpSelection;
 		selection.deckSelector = deckSelection;
 		selection.playerSelector = players;
+	}
+
+	static ChallengeFriendsPanel FriendsPanel(GameObject main, PlayerSelection players, DeckSelection decks, PlaySelection selection, FBController facebook)
+	{
+		GameObject friends = Obj("Friends Panel", main);
+		friends.SetActive(false);
+		ChallengeFriendsPanel panel = friends.AddComponent<ChallengeFriendsPanel>();
+		panel.playSelector = players.playerModeSelector;
+		panel.deckSelectionObject = decks.gameObject;
+		panel.friendsBtnPrefab = EngineHost.Prefab("Friends Button");
+		panel.fbUserPrefab = EngineHost.Prefab("Friend Row");
+		ChallengeFriendData row = panel.fbUserPrefab.AddComponent<ChallengeFriendData>();
+		row.nameLbl = Label(panel.fbUserPrefab, "Name");
+		row.statusLabel = Label(panel.fbUserPrefab, "Status");
+		row.profilePic = Add<UITexture>(panel.fbUserPrefab, "Picture");
+		row.online = Obj("Online", panel.fbUserPrefab);
+		row.offline = Obj("Offline", panel.fbUserPrefab);
+		row.selected = Sprite(panel.fbUserPrefab, "Selected");
+		panel.inviteButton = Add<UIButton>(friends, "Invite");
+		panel.fbLoginButton = Obj("Facebook Login", friends);
+		panel.fbOnlineButton = Obj("Facebook Online", friends);
+		panel.message = Obj("Message", friends);
+		Label(panel.message, "Text");
+		panel.message.SetActive(false);
+		panel.friendsBtnParent = Add<UIGrid>(friends, "Friends").transform;
+		panel.steamOnline = Obj("Steam Online", friends);
+		panel.screenTitle = Label(main, "Screen Title");
+		panel.deckTitle = decks.deckTitle;
+		panel.statusPanel = Obj("Status", friends);
+		panel.connectionMessage = Label(panel.statusPanel, "Connection Message");
+		GameObject buttons = Obj("Buttons", panel.statusPanel);
+		for (int i = 0; i < 6; i++) Obj("Button " + i, buttons);
+		panel.statusPanel.SetActive(false);
+		panel.timerLabel = Label(panel.statusPanel, "Timer");
+		panel.challengeButton = Add<UIButton>(friends, "Challenge");
+		panel.promptWindowPrefab = PromptPrefab;
+		panel.loaderPrefab = LoaderPrefab;
+		panel.deckSelection = decks;
+		panel.playSelection = selection;
+		panel.fbController = facebook;
+		return panel;
 	}
 
 	static void BuildGameOver()

@@ -65,13 +65,28 @@ public static partial class Scenes
 		manager.msgWindowPrefab = MsgWindowPrefab;
 	}
 
-	/// <summary>The photon manager of the AppStart scene; the game activates it after log-in.</summary>
+	/// <summary>The photon manager of the AppStart scene, which the game activates after log-in, and the window of incoming challenges.</summary>
 	public static GameObject PhotonManager(bool active)
 	{
 		GameObject photon = Obj("Photon Manager");
 		photon.tag = "PhotonManager";
 		photon.SetActive(active);
-		photon.AddComponent<PVPMultiplayer>();
+		photon.AddComponent<PhotonView>();
+		PVPMultiplayer multiplayer = photon.AddComponent<PVPMultiplayer>();
+		GeneratePlayers[] existing = Object.FindObjectsOfType<GeneratePlayers>();
+		multiplayer.challengeRows = existing.Length > 0 ? existing[0] : null;
+		if (multiplayer.challengeRows == null) {
+			GameObject notifications = Obj("Challenge Notifications");
+			Object.DontDestroyOnLoad(notifications);
+			GeneratePlayers players = Add<GeneratePlayers>(notifications, "Players");
+			Obj("Title", players.gameObject);
+			Add<UIGrid>(Obj("Scroll", players.gameObject), "Grid");
+			players.playerPrefab = EngineHost.Prefab("Challenge Row");
+			players.playerPrefab.AddComponent<ChallengeAcceptReject>();
+			foreach (string child in new[] { "Name", "Accept", "Reject", "Timer" }) Label(players.playerPrefab, child);
+			Add<ChallengeNotificationWindow>(notifications, "Close");
+			multiplayer.challengeRows = players;
+		}
 		return photon;
 	}
 
@@ -97,10 +112,7 @@ public static partial class Scenes
 
 		Obj("App").AddComponent<AppManager>();
 
-		GameObject notifications = Obj("Challenge Notifications");
-		GeneratePlayers players = Add<GeneratePlayers>(notifications, "Players");
-		Obj("Title", players.gameObject);
-		Add<UIGrid>(Obj("Scroll", players.gameObject), "Grid");
+		GeneratePlayers players = Object.FindObjectsOfType<GeneratePlayers>()[0];
 
 		LoginManager loginManager = Add<LoginManager>(main, "Login Manager");
 		loginManager.audioHandler = Transition(main);

@@ -1,17 +1,20 @@
 using System;
+using System.Collections.Generic;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 
 /// <summary>
-/// The persistent online manager on the photon manager object: the player's online status, room
-/// matchmaking and friend challenges.
+/// The persistent online manager on the photon manager object: the player's online status, random
+/// matchmaking, and friend challenges. An online player waits in a room named after their
+/// PlayFab id; a friend joining it is an incoming challenge, and a challenger joins the friend's
+/// room and waits for an answer.
 /// </summary>
 public class PVPMultiplayer : PhotonUtils
 {
     public static PVPMultiplayer Instance;
     public static bool wait;
-    public static float timerVal;
+    public static float timerVal = 60;
     public static bool challengeAccepted;
     public static bool startTimer;
     public static bool kickedFromRoom;
@@ -21,16 +24,43 @@ public class PVPMultiplayer : PhotonUtils
     public string opponentName;
     public bool rejectOtherChallenges;
     public bool isDeckSelected;
-
     public bool opponentJoined;
+    public List<Challenge> challenges = new List<Challenge>();
+    public GeneratePlayers challengeRows;
 
     public event Action OnWaitingToJoin;
     public event Action<float> OnTimerValue;
+
+    private bool lookingForRandom;
+    private float countdown;
 
     void Awake()
     {
         Instance = this;
         DontDestroyOnLoad(gameObject);
+    }
+
+    void OnEnable()
+    {
+        if (GameManager.PLAYFAB_USER != null)
+        {
+            GoOnline();
+        }
+    }
+
+    /// <summary>
+    /// Sits in the player's own room, open to friends' challenges.
+    /// </summary>
+    private void GoOnline()
+    {
+        PhotonNetwork.playerName = GameManager.SCREENNAME;
+        if (!PhotonNetwork.connected)
+        {
+            PhotonNetwork.ConnectUsingSettings(GameManager.PHOTON_GAME_VERSION);
+        }
+        lookingForRandom = false;
+        PhotonNetwork.CreateRoom(GameManager.PLAYFAB_USER.PlayFabId, new RoomOptions { MaxPlayers = 2, IsVisible = false }, null);
+        UpdateUserStatus(1, 1);
     }
 
     /// <summary>
@@ -39,6 +69,7 @@ public class PVPMultiplayer : PhotonUtils
     public void FindRandomOpponent()
     {
         opponentJoined = false;
+        lookingForRandom = true;
         PhotonNetwork.playerName = GameManager.SCREENNAME;
         if (!PhotonNetwork.connected)
         {
@@ -63,15 +94,135 @@ public class PVPMultiplayer : PhotonUtils
         opponentJoined = PhotonNetwork.room.playerCount > 1;
     }
 
+    /// <summary>
+    /// In a random match room the opponent has come; in the player's own room a friend challenges.
+    /// </summary>
     void OnPhotonPlayerConnected(PhotonPlayer player)
     {
         base.OnPhotonPlayerConnected();
         opponentJoined = true;
+        if (lookingForRandom || GameManager.PLAYFAB_USER == null || PhotonNetwork.room.Name != GameManager.PLAYFAB_USER.PlayFabId) { return; }
+
+        playerJoined = player.name;
+        challenges.Add(new Challenge(player.name, 60f, true));
+        challengeRows.transform.parent.gameObject.SetActive(true);
+        challengeRows.CreatePlayers(challenges);
     }
 
-    public void StartGame() { }
-    public void AcceptChallenge(string friendName) { }
-    public void KickPlayers(string name, bool reject) { }
+    void Update()
+    {
+        foreach (Challenge challenge in challenges.ToArray())
+        {
+            if (challenge.startTimer)
+            {
+                challenge.UpdateTimer(Time.deltaTime, (expired) => KickPlayers(expired.playerName, true));
+            }
+        }
+
+        if (startTimer && !challengeAccepted)
+        {
+            countdown += Time.deltaTime;
+            if (countdown >= 1f)
+            {
+                countdown -= 1f;
+                timerVal -= 1f;
+                if (OnTimerValue != null) { OnTimerValue(timerVal); }
+                if (timerVal < 0)
+                {
+                    if (OnWaitingToJoin != null) { OnWaitingToJoin(); }
+                    startTimer = false;
+                    GoOnline();
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Leaves the room; with a friend's id, joins the friend's room and waits for the answer.
+    /// </summary>
+    public void LeaveCurrentRoom(string friendId)
+    {
+        opponentJoined = false;
+        PhotonNetwork.LeaveRoom();
+        if (friendId == null) { return; }
+
+        PhotonNetwork.JoinRoom(friendId);
+        wait = true;
+        challengeAccepted = false;
+        kickedFromRoom = false;
+        timerVal = 60;
+        countdown = 0f;
+        startTimer = true;
+        if (OnWaitingToJoin != null) { OnWaitingToJoin(); }
+    }
+
+    [PunRPC]
+    void ChallengeAccepted(string friendName, PhotonMessageInfo info)
+    {
+        challengeAccepted = true;
+        opponentName = friendName;
+        if (OnWaitingToJoin != null) { OnWaitingToJoin(); }
+    }
+
+    [PunRPC]
+    void Kicked(PhotonMessageInfo info)
+    {
+        kickedFromRoom = true;
+        startTimer = false;
+        if (OnWaitingToJoin != null) { OnWaitingToJoin(); }
+        GoOnline();
+    }
+
+    [PunRPC]
+    void BeginGame(PhotonMessageInfo info)
+    {
+        GameManager.PLAY_MODE = GameMode.PVP_FRIENDS;
+        Application.LoadLevel("PvPRealtime");
+    }
+
+    public void AcceptChallenge(string friendName)
+    {
+        if (challenges.Count > 1)
+        {
+            rejectOtherChallenges = true;
+            if (OnWaitingToJoin != null) { OnWaitingToJoin(); }
+            return;
+        }
+
+        challenges.Clear();
+        opponentName = friendName;
+        goToDeckSelectionScene = true;
+        GameManager.PLAY_MODE = GameMode.PVP_FRIENDS;
+        photonView.RPC("ChallengeAccepted", PhotonTargets.Others, new object[] { GameManager.SCREENNAME });
+        Application.LoadLevel("PlaySelection");
+    }
+
+    /// <summary>
+    /// Sends the challenger away and drops the challenge.
+    /// </summary>
+    public void KickPlayers(string name, bool reject)
+    {
+        photonView.RPC("Kicked", PhotonTargets.Others, new object[0]);
+        Challenge challenge = challenges.Find(c => c.playerName == name);
+        if (challenge != null)
+        {
+            challenges.Remove(challenge);
+            if (challenge.playerRef != null) { Destroy(challenge.playerRef); }
+        }
+        if (playerJoined == name) { playerJoined = null; }
+    }
+
+    /// <summary>
+    /// Starts the friend match: both players go to PvPRealtime.
+    /// </summary>
+    public void StartGame()
+    {
+        GameManager.PLAY_MODE = GameMode.PVP_FRIENDS;
+        PhotonNetwork.room.IsOpen = false;
+        photonView.RPC("BeginGame", PhotonTargets.Others, new object[0]);
+        Application.LoadLevel("PvPRealtime");
+    }
+
     /// <summary>
     /// Clears the waiting, challenge and room flags of the last match or challenge.
     /// </summary>
@@ -85,13 +236,20 @@ public class PVPMultiplayer : PhotonUtils
         rejectOtherChallenges = false;
         playerJoined = null;
     }
-    public void DeckSelected(bool selected) { }
-    public void LeaveCurrentRoom(string friendId)
+
+    public void DeckSelected(bool selected)
     {
-        opponentJoined = false;
-        PhotonNetwork.LeaveRoom();
+        isDeckSelected = selected;
     }
-    public void GameEnd() { }
+
+    /// <summary>
+    /// After a match: leaves its room and goes back online.
+    /// </summary>
+    public void GameEnd()
+    {
+        PhotonNetwork.LeaveRoom();
+        GoOnline();
+    }
 
     /// <summary>
     /// Publishes whether the player is online and free for a challenge.

@@ -41,6 +41,7 @@ public abstract class GameTest
 	{
 		PlayFabBackend.LoginWithEmailAddress(new PlayFab.ClientModels.LoginWithEmailAddressRequest { Email = account.Email, Password = "secret123" });
 		GameManager.FetchAndSetPlayFabUser(null, null);
+		EngineHost.RunFrame();
 		Scenes.PhotonManager(true);
 		EngineHost.RunFrame();
 		return account;

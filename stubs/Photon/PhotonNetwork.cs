@@ -10,7 +10,10 @@ namespace ExitGames.Client.Photon { }
 
 namespace Photon
 {
-	public class MonoBehaviour : UnityEngine.MonoBehaviour { }
+	public class MonoBehaviour : UnityEngine.MonoBehaviour
+	{
+		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
+	}
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -150,6 +153,10 @@ public static class PhotonNetwork
 
 	private static void Enter(Room target, bool master)
 	{
+		if (room != null) {
+			room.players.Remove(player);
+			if (room.players.Count == 0) Rooms.Remove(room);
+		}
 		room = target;
 		isMasterClient = master || target.players.Count == 0;
 		player.name = playerName;
@@ -222,8 +229,8 @@ public static class PhotonHost
 	/// <summary>Runs an RPC the remote player sent to its object here; an iterator RPC runs as a coroutine.</summary>
 	public static void RemoteRPC(GameObject target, string method, params object[] args)
 	{
-		PhotonView view = target.GetComponent<PhotonView>();
-		object[] full = args.Concat(new object[] { new PhotonMessageInfo(view.owner, PhotonNetwork.time) }).ToArray();
+		PhotonPlayer sender = target.GetComponent<PhotonView>().owner ?? PhotonNetwork.otherPlayers.FirstOrDefault();
+		object[] full = args.Concat(new object[] { new PhotonMessageInfo(sender, PhotonNetwork.time) }).ToArray();
 		Call(target, method, full);
 	}
 

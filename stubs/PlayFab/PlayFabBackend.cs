@@ -394,6 +394,14 @@ namespace PlayFab
 				return new JsonObject { { "silver", silver }, { "progress", account.QuestEvents[questEvent] } };
 			};
 
+			CloudScripts["getUserOnlineFriends"] = (account, args, raw) =>
+				new JsonObject { { "onlineFriends", new JsonArray(((JsonArray)raw).Cast<string>().Where(id => Find(id) != null && Find(id).Online == 1)) } };
+
+			CloudScripts["getUserStatus"] = (account, args, raw) => {
+				PlayFabAccount friend = Find((string)args["id"]);
+				return friend != null && friend.Online == 1 && friend.Available == 1;
+			};
+
 			CloudScripts["updateUserStatus"] = (account, args, raw) => {
 				account.Online = (int)(ulong)args["online"];
 				account.Available = (int)(ulong)args["available"];
