@@ -92,6 +92,11 @@ public static partial class Scenes
 		EngineHost.Scenes["RealTime"] = () => BuildMatch<PlayManager>();
 		EngineHost.Scenes["TurnPlay"] = BuildTurnPlay;
 		EngineHost.Scenes["PvPRealtime"] = BuildPvp;
+		EngineHost.Scenes["Tutorial Hands-On"] = () => {
+			PlayManager manager = BuildMatch<PlayManager>();
+			HandsOnTutorialLoader tutorial = manager.gameObject.AddComponent<HandsOnTutorialLoader>();
+			tutorial.messageLabel = Label(manager.gameObject, "Tutorial Message");
+		};
 		NetworkPlayer(blank);
 	}
 

@@ -41,11 +41,7 @@ public static class Program
 		EngineHost.RunUntil(() => EngineHost.ActiveScene != "AppStart", 30f);
 		Print();
 		if (GameManager.PLAYFAB_USER == null) return 1;
-		if (EngineHost.ActiveScene != "MainMenu") {
-			Console.WriteLine("(the tutorial is skipped)");
-			Application.LoadLevel("MainMenu");
-			EngineHost.RunFrame();
-		}
+		if (EngineHost.ActiveScene == "Tutorial Hands-On") PlayTutorial();
 
 		Press("PlaySelection");
 		EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<DeckDisplay>().Length > 0, 10f);
@@ -62,6 +58,28 @@ public static class Program
 		EngineHost.RunFrames(2);
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text.Length > 0)) Console.WriteLine(label.name + ": " + label.text);
 		return 0;
+	}
+
+	/// <summary>Follows each tutorial step with the move it asks for, as a new player would.</summary>
+	static void PlayTutorial()
+	{
+		EngineHost.RunFrames(3);
+		HandsOnTutorialLoader tutorial = UnityEngine.Object.FindObjectsOfType<HandsOnTutorialLoader>().First();
+		PlayFab.Json.JsonArray steps = (PlayFab.Json.JsonArray)((PlayFab.Json.JsonObject)GameManager.TUTORIAL_DATA["handsOn"])["steps"];
+		while (EngineHost.ActiveScene == "Tutorial Hands-On") {
+			PlayFab.Json.JsonObject step = (PlayFab.Json.JsonObject)steps[tutorial.index];
+			Console.WriteLine("tutorial: " + tutorial.messageLabel.text);
+			Player me = Scenes.Side(1);
+			switch ((string)step["move"]) {
+				case "play": Scenes.Drag(Scenes.Hand(me).First(c => c.name == (string)step["card"]), Scenes.Lanes().First(l => l.name == (string)step["lane"])); break;
+				case "redraw": me.HandleCardRedraw(me.redrawButton.gameObject); break;
+				case "detail": Scenes.Hand(me)[0].gameObject.SendMessage("OnDoubleClick"); break;
+				case "close": UnityEngine.Object.FindObjectsOfType<DestroyObjectOnClick>().First().gameObject.SendMessage("OnClick"); break;
+				default: tutorial.OnContinue(); break;
+			}
+			EngineHost.RunFrames(10);
+		}
+		Console.WriteLine("scene: " + EngineHost.ActiveScene);
 	}
 
 	/// <summary>A press on the menu button that carries the message.</summary>

@@ -17,7 +17,7 @@ public class SceneTutorialLoader : MonoBehaviour
     protected JsonArray steps;
     private GameMode previousMode;
 
-    void Start()
+    void Awake()
     {
         Initialise();
     }
