@@ -35,6 +35,17 @@ public static partial class Scenes
 		};
 	}
 
+	/// <summary>The wallet with its gold and silver labels.</summary>
+	static WalletUtils Wallet(GameObject main)
+	{
+		WalletUtils wallet = main.AddComponent<WalletUtils>();
+		wallet.msgWindowPrefab = MsgWindowPrefab;
+		wallet.loaderPrefab = LoaderPrefab;
+		wallet.GoldCount = Label(main, "Gold");
+		wallet.SilverCount = Label(main, "Silver");
+		return wallet;
+	}
+
 	static UIPopupList Filter(GameObject parent, string name, params string[] items)
 	{
 		UIPopupList list = Add<UIPopupList>(parent, name);
@@ -47,11 +58,7 @@ public static partial class Scenes
 	{
 		Persistent();
 		GameObject main = MainObject();
-		WalletUtils wallet = main.AddComponent<WalletUtils>();
-		wallet.msgWindowPrefab = MsgWindowPrefab;
-		wallet.loaderPrefab = LoaderPrefab;
-		wallet.GoldCount = Label(main, "Gold");
-		wallet.SilverCount = Label(main, "Silver");
+		WalletUtils wallet = Wallet(main);
 
 		CollectionBrowser browser = main.AddComponent<CollectionBrowser>();
 		browser.allowCrafting = crafting;

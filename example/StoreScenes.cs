@@ -54,11 +54,7 @@ public static partial class Scenes
 		QuestRewardDisplay quest = main.AddComponent<QuestRewardDisplay>();
 		quest.rewardLabel = Label(main, "Reward");
 		quest.msgWindowPrefab = MsgWindowPrefab;
-		WalletUtils wallet = main.AddComponent<WalletUtils>();
-		wallet.msgWindowPrefab = MsgWindowPrefab;
-		wallet.loaderPrefab = LoaderPrefab;
-		wallet.GoldCount = Label(main, "Gold");
-		wallet.SilverCount = Label(main, "Silver");
+		Wallet(main);
 		StoreLoader loader = main.AddComponent<StoreLoader>();
 		loader.msgWindowPrefab = MsgWindowPrefab;
 		loader.boosterPackSelector = Selector<ItemSelector>(main, "Booster Packs", pack.gameObject);

@@ -19,7 +19,7 @@ namespace Photon
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
 
-public enum PhotonTargets { All, Others, AllBuffered, OthersBuffered }
+public enum PhotonTargets { Others, OthersBuffered }
 public enum DisconnectCause { DisconnectByClientTimeout, DisconnectByServerTimeout, Exception }
 
 public class PhotonPlayer
@@ -41,8 +41,8 @@ public class Room
 	public int PlayerCount { get { return players.Count; } }
 }
 
-public class RoomOptions { public byte MaxPlayers; public bool IsVisible = true; public bool IsOpen = true; }
-public class TypedLobby { public static readonly TypedLobby Default = new TypedLobby(); }
+public class RoomOptions { public byte MaxPlayers; public bool IsVisible = true; }
+public class TypedLobby { }
 
 public class NetworkingPeer
 {
@@ -83,7 +83,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
 public static class PhotonNetwork
 {
 	public static bool connected;
-	public static bool insideLobby;
 	public static bool isMasterClient;
 	public static bool isMessageQueueRunning = true;
 	public static string gameVersion;
@@ -97,7 +96,6 @@ public static class PhotonNetwork
 	private static int nextViewId = 1;
 
 	public static double time { get { return Time.time; } }
-	public static bool inRoom { get { return room != null; } }
 	public static PhotonPlayer[] otherPlayers { get { return room == null ? new PhotonPlayer[0] : room.players.Where(p => !p.isLocal).ToArray(); } }
 
 	/// <summary>A PUN callback to every active object, as PUN sends them.</summary>
@@ -116,15 +114,6 @@ public static class PhotonNetwork
 		Broadcast("OnConnectedToMaster");
 		return true;
 	}
-
-	public static void Disconnect()
-	{
-		if (room != null) LeaveRoom();
-		connected = false;
-		Broadcast("OnDisconnectedFromPhoton");
-	}
-
-	public static bool JoinLobby() { insideLobby = true; Broadcast("OnJoinedLobby"); return true; }
 
 	public static bool JoinRandomRoom()
 	{

@@ -7,7 +7,7 @@ namespace PlayFab
 {
 	public enum PlayFabErrorCode
 	{
-		Unknown, NotAuthenticated, UnableToConnectToDatabase, EmailAddressNotAvailable, AccountNotFound,
+		NotAuthenticated, UnableToConnectToDatabase, EmailAddressNotAvailable, AccountNotFound,
 		InvalidEmailOrPassword, InternalServerError, InvalidParams, InsufficientFunds, ItemNotFound,
 		CloudScriptNotFound, UsernameNotAvailable, InvalidPartnerResponse
 	}
@@ -61,15 +61,13 @@ namespace PlayFab.ClientModels
 		public string Description;
 		public string CustomData;
 		public Dictionary<string, uint> VirtualCurrencyPrices;
-		public List<string> Tags;
 		public int? UsageCount;
-		public List<string> BundledItems;
 	}
 
-	public class GetCatalogItemsRequest { public string CatalogVersion; }
+	public class GetCatalogItemsRequest { }
 	public class GetCatalogItemsResult { public List<CatalogItem> Catalog; }
 
-	public class PurchaseItemRequest { public string ItemId; public string VirtualCurrency; public int Price; public string CatalogVersion; }
+	public class PurchaseItemRequest { public string ItemId; public string VirtualCurrency; public int Price; }
 	public class PurchaseItemResult { public List<ItemInstance> Items; }
 
 	public class GetUserDataRequest { public List<string> Keys; }
@@ -103,7 +101,7 @@ namespace PlayFab.ClientModels
 	public class LinkAndroidDeviceIDRequest { public string AndroidDeviceId; public string AndroidDevice; public string OS; public bool? ForceLink; }
 	public class LinkAndroidDeviceIDResult { }
 	public class LoginWithAndroidDeviceIDRequest { public string AndroidDeviceId; public string AndroidDevice; public string OS; public string TitleId; public bool? CreateAccount; }
-	public class LoginWithEmailAddressRequest { public string Email; public string Password; public string TitleId; }
+	public class LoginWithEmailAddressRequest { public string Email; public string Password; }
 	public class LoginResult { public string SessionTicket; public string PlayFabId; }
 
 	public class RegisterPlayFabUserRequest { public string Email; public string Password; public string DisplayName; public string Username; public bool? RequireBothUsernameAndEmail; }
@@ -116,5 +114,5 @@ namespace PlayFab.ClientModels
 	public class StatisticUpdate { public string StatisticName; public int Value; }
 	public class UpdatePlayerStatisticsResult { }
 
-	public class TitleNewsItem { public string NewsId; public string Title; public string Body; public DateTime Timestamp; }
+	public class TitleNewsItem { public string Title; public string Body; public DateTime Timestamp; }
 }

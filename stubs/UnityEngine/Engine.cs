@@ -34,7 +34,6 @@ namespace UnityEngine
 		public static float DeltaTime = 0.1f;
 		public static float DefaultClipLength = 1f;
 		public static string ActiveScene = "";
-		public static readonly List<string> LoadedScenes = new List<string>();
 		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 		public static Action<string> Log = message => { };
@@ -93,7 +92,6 @@ namespace UnityEngine
 			Engine.pendingScene = null;
 			Scenes.Clear();
 			Prefabs.Clear();
-			LoadedScenes.Clear();
 			ActiveScene = "";
 			PlayerPrefs.DeleteAll();
 			Time.time = 0f;
@@ -410,7 +408,6 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (GameObject g in objects.Where(o => o.IsLive && o.transform.parent == null && !o.persistent).ToList()) DestroyNow(g);
 			EngineHost.ActiveScene = scene;
-			EngineHost.LoadedScenes.Add(scene);
 			if (!EngineHost.Scenes.TryGetValue(scene, out Action build)) return;
 			loading = true;
 			try {

@@ -162,8 +162,6 @@ namespace UnityEngine
 			}
 			return rects;
 		}
-
-		public void LoadImage(byte[] data) { }
 	}
 
 	public class Shader : Object { }
