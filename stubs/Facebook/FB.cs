@@ -37,7 +37,6 @@ namespace Facebook.Unity
 	{
 		public static AccessToken CurrentAccessToken;
 		public string TokenString;
-		public string UserId;
 	}
 
 	public static class FB
@@ -59,7 +58,7 @@ namespace Facebook.Unity
 		{
 			string token = "fb-token-" + Guid.NewGuid().ToString("N");
 			tokens[token] = HostUserId;
-			AccessToken.CurrentAccessToken = new AccessToken { TokenString = token, UserId = HostUserId };
+			AccessToken.CurrentAccessToken = new AccessToken { TokenString = token };
 			if (callback != null) callback(new Result { RawResult = "{}" });
 		}
 

@@ -92,7 +92,6 @@ public static class PhotonNetwork
 	public static NetworkingPeer networkingPeer = new NetworkingPeer();
 	public static readonly List<Room> Rooms = new List<Room>();
 	public static readonly List<Tuple<int, string, object[]>> SentRPCs = new List<Tuple<int, string, object[]>>();
-	public static readonly List<GameObject> Views = new List<GameObject>();
 	private static int nextViewId = 1;
 
 	public static double time { get { return Time.time; } }
@@ -170,7 +169,6 @@ public static class PhotonNetwork
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
 		PhotonView view = go.GetComponent<PhotonView>();
 		if (view != null) { view.viewID = nextViewId++; view.isMine = true; view.owner = player; }
-		Views.Add(go);
 		return go;
 	}
 }

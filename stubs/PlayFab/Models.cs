@@ -39,7 +39,7 @@ namespace PlayFab.Internal
 namespace PlayFab.ClientModels
 {
 	public class ExecuteCloudScriptRequest { public string FunctionName; public object FunctionParameter; }
-	public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; }
+	public class ExecuteCloudScriptResult { public object FunctionResult; }
 
 	public class GetUserInventoryRequest { }
 	public class GetUserInventoryResult { public List<ItemInstance> Inventory; public Dictionary<string, int> VirtualCurrency; }
@@ -49,7 +49,6 @@ namespace PlayFab.ClientModels
 		public string ItemId;
 		public string ItemInstanceId;
 		public string ItemClass;
-		public string DisplayName;
 		public int? RemainingUses;
 	}
 
@@ -79,7 +78,7 @@ namespace PlayFab.ClientModels
 
 	public class GetLeaderboardRequest { public int StartPosition; public int MaxResultsCount; public string StatisticName; }
 	public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-	public class PlayerLeaderboardEntry { public int Position; public string DisplayName; public string PlayFabId; public int StatValue; }
+	public class PlayerLeaderboardEntry { public int Position; public string DisplayName; public int StatValue; }
 
 	public class GetContentDownloadUrlRequest { public string Key; }
 	public class GetContentDownloadUrlResult { public string URL; }
@@ -102,10 +101,10 @@ namespace PlayFab.ClientModels
 	public class LinkAndroidDeviceIDResult { }
 	public class LoginWithAndroidDeviceIDRequest { public string AndroidDeviceId; public string AndroidDevice; public string OS; public string TitleId; public bool? CreateAccount; }
 	public class LoginWithEmailAddressRequest { public string Email; public string Password; }
-	public class LoginResult { public string SessionTicket; public string PlayFabId; }
+	public class LoginResult { public string SessionTicket; }
 
 	public class RegisterPlayFabUserRequest { public string Email; public string Password; public string DisplayName; public string Username; public bool? RequireBothUsernameAndEmail; }
-	public class RegisterPlayFabUserResult { public string SessionTicket; public string PlayFabId; }
+	public class RegisterPlayFabUserResult { public string SessionTicket; }
 
 	public class LinkFacebookAccountRequest { public string AccessToken; public bool? ForceLink; }
 	public class LinkFacebookAccountResult { }

@@ -102,7 +102,7 @@ namespace PlayFab
 			if (request.Username != null && Accounts.Any(a => a.Username == request.Username))
 				throw new PlayFabException(PlayFabErrorCode.UsernameNotAvailable, "Username not available");
 			PlayFabAccount account = NewAccount(request.Email, request.Password, request.DisplayName, request.Username);
-			return new RegisterPlayFabUserResult { PlayFabId = account.PlayFabId, SessionTicket = StartSession(account) };
+			return new RegisterPlayFabUserResult { SessionTicket = StartSession(account) };
 		}
 
 		public static LoginResult LoginWithEmailAddress(LoginWithEmailAddressRequest request)
@@ -111,7 +111,7 @@ namespace PlayFab
 			PlayFabAccount account = Accounts.FirstOrDefault(a => string.Equals(a.Email, request.Email, StringComparison.OrdinalIgnoreCase));
 			if (account == null) throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "User not found");
 			if (account.Password != request.Password) throw new PlayFabException(PlayFabErrorCode.InvalidEmailOrPassword, "Invalid email address or password");
-			return new LoginResult { PlayFabId = account.PlayFabId, SessionTicket = StartSession(account) };
+			return new LoginResult { SessionTicket = StartSession(account) };
 		}
 
 		public static LinkAndroidDeviceIDResult LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request)
@@ -127,7 +127,7 @@ namespace PlayFab
 			Load();
 			PlayFabAccount account = Accounts.FirstOrDefault(a => a.DeviceIds.Contains(request.AndroidDeviceId));
 			if (account == null) throw new PlayFabException(PlayFabErrorCode.AccountNotFound, "User not found");
-			return new LoginResult { PlayFabId = account.PlayFabId, SessionTicket = StartSession(account) };
+			return new LoginResult { SessionTicket = StartSession(account) };
 		}
 
 		public static LinkFacebookAccountResult LinkFacebookAccount(LinkFacebookAccountRequest request)
@@ -199,7 +199,7 @@ namespace PlayFab
 			PlayFabAccount unused = Current;
 			List<PlayerLeaderboardEntry> entries = Accounts.Where(a => a.Statistics.ContainsKey(request.StatisticName))
 				.OrderByDescending(a => a.Statistics[request.StatisticName])
-				.Select((a, i) => new PlayerLeaderboardEntry { Position = i, PlayFabId = a.PlayFabId, DisplayName = a.DisplayName, StatValue = a.Statistics[request.StatisticName] })
+				.Select((a, i) => new PlayerLeaderboardEntry { Position = i, DisplayName = a.DisplayName, StatValue = a.Statistics[request.StatisticName] })
 				.Skip(request.StartPosition).Take(request.MaxResultsCount).ToList();
 			return new GetLeaderboardResult { Leaderboard = entries };
 		}
@@ -224,7 +224,7 @@ namespace PlayFab
 		public static ItemInstance Grant(PlayFabAccount account, string itemId)
 		{
 			CatalogItem item = CatalogItem(itemId);
-			ItemInstance instance = new ItemInstance { ItemId = item.ItemId, ItemClass = item.ItemClass, DisplayName = item.DisplayName, RemainingUses = item.UsageCount, ItemInstanceId = "I" + (nextId++).ToString("X8") };
+			ItemInstance instance = new ItemInstance { ItemId = item.ItemId, ItemClass = item.ItemClass, RemainingUses = item.UsageCount, ItemInstanceId = "I" + (nextId++).ToString("X8") };
 			account.Inventory.Add(instance);
 			return instance;
 		}
@@ -250,7 +250,7 @@ namespace PlayFab
 				throw new PlayFabException(PlayFabErrorCode.CloudScriptNotFound, "No function named " + request.FunctionName);
 			object parameter = request.FunctionParameter == null ? null : JsonWrapper.DeserializeObject(JsonWrapper.SerializeObject(request.FunctionParameter));
 			object result = handler(account, parameter as JsonObject ?? new JsonObject(), parameter);
-			return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result == null ? null : JsonWrapper.DeserializeObject(JsonWrapper.SerializeObject(result)) };
+			return new ExecuteCloudScriptResult { FunctionResult = result == null ? null : JsonWrapper.DeserializeObject(JsonWrapper.SerializeObject(result)) };
 		}
 
 		/// <summary>The random source of booster pack draws; a test may seed it.</summary>
