@@ -163,10 +163,11 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Calls the named method on every behaviour of the object; an iterator starts as a coroutine.</summary>
+		/// <summary>Calls the named method on every behaviour of an active object; an iterator starts as a coroutine.</summary>
 		internal static bool Send(GameObject go, string name, object argument)
 		{
 			bool received = false;
+			if (!go.activeInHierarchy) return false;
 			foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList()) {
 				if (Find(b.GetType(), name, argument != null) == null && Find(b.GetType(), name, true) == null) continue;
 				received = true;
