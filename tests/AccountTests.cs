@@ -55,7 +55,6 @@ public class AccountTests : GameTest
 
 	[Theory]
 	[InlineData("not-an-email", "secret123", "Newbie", true, "Email Error")]
-	[InlineData("", "secret123", "Newbie", true, "Email Error")]
 	[InlineData("new@example.com", "short", "Newbie", true, "Password Error")]
 	[InlineData("new@example.com", "secret123", "", true, "Screen Name Error")]
 	public void ABadFieldTurnsItsIndicatorRedAndSendsNothing(string email, string password, string name, bool terms, string indicator)

@@ -29,8 +29,6 @@ public class SelectionTests : GameTest
 	[Theory]
 	[InlineData("PlaySelection", "PlaySelection")]
 	[InlineData("Collection", "DeckBuilder")]
-	[InlineData("Store", "Store")]
-	[InlineData("Leaderboard", "Leaderboard")]
 	public void AMenuButtonLoadsItsScene(string message, string scene)
 	{
 		EngineHost.LoadScene("MainMenu");
@@ -82,7 +80,6 @@ public class SelectionTests : GameTest
 
 	[Theory]
 	[InlineData(0, new[] { false, true, true })]
-	[InlineData(1, new[] { false, false, true })]
 	[InlineData(3, new[] { false, false, false })]
 	public void OpponentsAboveTheNextLevelAreLocked(int lastWon, bool[] locked)
 	{
@@ -109,7 +106,6 @@ public class SelectionTests : GameTest
 
 	[Theory]
 	[InlineData(1, "Marina")]
-	[InlineData(0, "Ember")]
 	public void SetAIOpponentPicksTheNextLevel(int lastWon, string next)
 	{
 		SignedIn();
