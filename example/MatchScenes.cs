@@ -52,19 +52,9 @@ public static partial class Scenes
 		Strategy<StrategyChannelCard>(StrategyCardPrefab, strategyDetail);
 		Obj("Label", StrategyCardPrefab);
 
-		HandCardPrefab = EngineHost.Prefab("HandCard");
-		PlayerCard handCard = Card<PlayerCard>(HandCardPrefab, detail);
-		handCard.costText = Label(HandCardPrefab, "Cost");
-		handCard.inactiveOverlay = Sprite(HandCardPrefab, "Inactive");
-		handCard.dragger = HandCardPrefab.AddComponent<CardDragDropItem>();
-		handCard.dragger.playingCard = handCard;
-
-		SpecialCardPrefab = EngineHost.Prefab("SpecialCard");
-		BattlePlayerCard special = Card<BattlePlayerCard>(SpecialCardPrefab, detail);
-		special.costText = Label(SpecialCardPrefab, "Cost");
-		special.inactiveOverlay = Sprite(SpecialCardPrefab, "Inactive");
-		special.dragger = SpecialCardPrefab.AddComponent<CardDragDropItem>();
-		special.dragger.playingCard = special;
+		HandCardPrefab = HandCard<PlayerCard>("HandCard", detail).gameObject;
+		BattlePlayerCard special = HandCard<BattlePlayerCard>("SpecialCard", detail);
+		SpecialCardPrefab = special.gameObject;
 		special.wealth = Obj("Wealth", SpecialCardPrefab);
 		special.health = Obj("Health", SpecialCardPrefab);
 		special.wealthValue = Label(special.wealth, "Value");
@@ -124,6 +114,18 @@ public static partial class Scenes
 		c.cardDetailPrefab = detail;
 		Add<AdvancedDetail>(card, "Advanced");
 		return c;
+	}
+
+	/// <summary>A card in the hand: its cost, the overlay while it costs too much, and its dragger.</summary>
+	static T HandCard<T>(string name, GameObject detail) where T : PlayerCard
+	{
+		GameObject prefab = EngineHost.Prefab(name);
+		T card = Card<T>(prefab, detail);
+		card.costText = Label(prefab, "Cost");
+		card.inactiveOverlay = Sprite(prefab, "Inactive");
+		card.dragger = prefab.AddComponent<CardDragDropItem>();
+		card.dragger.playingCard = card;
+		return card;
 	}
 
 	static T Strategy<T>(GameObject card, GameObject detail) where T : StrategyCardBase

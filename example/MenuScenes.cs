@@ -26,9 +26,10 @@ public static partial class Scenes
 		EngineHost.Scenes["GameOver"] = BuildGameOver;
 	}
 
-	public static ItemBrowser Browser(GameObject parent)
+	/// <summary>The deck browser on the given object: its card grid and title.</summary>
+	static ItemBrowser Browser(GameObject go)
 	{
-		ItemBrowser browser = Add<ItemBrowser>(parent, "Deck Browser");
+		ItemBrowser browser = go.AddComponent<ItemBrowser>();
 		browser.cardGrid = Add<UIGrid>(browser.gameObject, "Cards");
 		browser.titleLabel = Label(browser.gameObject, "Title");
 		return browser;
@@ -55,7 +56,7 @@ public static partial class Scenes
 		DeckSelection deckSelection = decks.AddComponent<DeckSelection>();
 		deckSelection.deckDisplayPrefab = DeckDisplayPrefab;
 		deckSelection.deckGrid = Add<UITable>(decks, "Decks");
-		deckSelection.deckBrowser = Browser(main);
+		deckSelection.deckBrowser = Browser(Obj("Deck Browser", main));
 		deckSelection.deckBrowser.gameObject.SetActive(false);
 		deckSelection.cardPrefab = HandCardPrefab;
 		deckSelection.specialCardPrefab = SpecialCardPrefab;

@@ -26,10 +26,7 @@ public static partial class Scenes
 	static void BuildStore()
 	{
 		Persistent();
-		GameObject browser = EngineHost.Prefab("Item Browser");
-		ItemBrowser itemBrowser = browser.AddComponent<ItemBrowser>();
-		itemBrowser.cardGrid = Add<UIGrid>(browser, "Cards");
-		itemBrowser.titleLabel = Label(browser, "Title");
+		GameObject browser = Browser(EngineHost.Prefab("Item Browser")).gameObject;
 
 		BoosterPackItemDisplay pack = Display<BoosterPackItemDisplay>("Booster Pack Item");
 		pack.buyLabel = Label(pack.gameObject, "Buy");
