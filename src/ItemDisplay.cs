@@ -4,8 +4,9 @@ using PlayFab.SLModels;
 using UnityEngine;
 
 /// <summary>
-/// Base of the store's item displays: buys the item through the backend in a currency, keeps the
-/// wallet in step, and calls PurchaseSuccess after a purchase that went through.
+/// Base of the store's item displays: shows the item's price (gold, or silver for items sold for
+/// silver), buys the item through the backend in a currency, keeps the wallet in step, and calls
+/// PurchaseSuccess after a purchase that went through.
 /// </summary>
 public class ItemDisplay : MonoBehaviour
 {
@@ -21,6 +22,7 @@ public class ItemDisplay : MonoBehaviour
     protected virtual void Start()
     {
         mainRoot = GameObject.Find("Main");
+        goldCostLabel.text = (storeItem.ItemPrice("GL") ?? storeItem.ItemPrice("SL")).ToString();
     }
 
     protected virtual void OnDoubleClick() { }

@@ -37,7 +37,7 @@ public class AccountTests : GameTest
 		Assert.Equal("Tutorial Hands-On", EngineHost.ActiveScene);
 		Assert.Equal("Newbie", GameManager.SCREENNAME);
 		Assert.True(account.StarterBundleClaimed);
-		Assert.Contains(account.Inventory, i => i.ItemId == "deck_fire");
+		Assert.Equal("deck_fire", account.Inventory.Single(i => i.ItemClass == "Deck").ItemId);
 		Assert.Contains(SystemInfo.deviceUniqueIdentifier, account.DeviceIds);
 		Assert.StartsWith(account.PlayFabId, PlayerPrefs.GetString(GameManager.PREFKEY_LAST_SESSION_TICKET));
 		Assert.True(PVPMultiplayer.Instance.gameObject.activeSelf);

@@ -45,7 +45,7 @@ public class SelectionTests : GameTest
 	{
 		SignedIn();
 		OpenPlaySelection();
-		Assert.Equal(new[] { "Fire and Earth", "My Deck", "Water and Air" }, Object.FindObjectsOfType<DeckDisplay>().Select(d => d.deckNameLabel.text).OrderBy(n => n));
+		Assert.Equal(new[] { "Fire and Earth", "My Deck" }, Object.FindObjectsOfType<DeckDisplay>().Select(d => d.deckNameLabel.text).OrderBy(n => n));
 
 		Scenes.Click(Scenes.Deck("My Deck"));
 		DeckSelection decks = Find<DeckSelection>();

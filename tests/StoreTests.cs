@@ -25,6 +25,7 @@ public class StoreTests : GameTest
 		Assert.Equal(new[] { "deck_fire", "deck_water" }, Object.FindObjectsOfType<DeckItemDisplay>().Where(d => !(d is DeckLevelItemDisplay)).Select(d => d.storeItem.ItemId()).OrderBy(i => i));
 		Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<DeckLevelItemDisplay>().Select(d => ((PlayFab.SLModels.DeckLevelStoreItem)d.storeItem).level).OrderBy(l => l));
 		Assert.Equal(2, Object.FindObjectsOfType<GoldItemDisplay>().Length);
+		Assert.Equal(new[] { "10", "300" }, new[] { Scenes.Item<BoosterPackItemDisplay>("booster_pack").goldCostLabel.text, Scenes.Item<DeckItemDisplay>("deck_water").goldCostLabel.text });
 	}
 
 	[Fact]
@@ -115,13 +116,20 @@ public class PackOpeningTests : GameTest
 	[Fact]
 	public void ThePackButtonFollowsThePacksLeft()
 	{
-		OpenCollection("booster_pack");
-		Assert.True(opener.openButton.activeSelf);
-		Assert.Equal("A new pack!", opener.packCountLabel.text);
+		OpenCollection("booster_pack", "booster_pack");
+		Assert.Equal("2 new packs!", opener.packCountLabel.text);
 
 		opener.OnOpenPacks();
 		Until(() => opener.closePackOpenerButton.activeSelf);
+		opener.OnClosePackOpener();
+		Frames(0.5f);
+		Assert.True(opener.openButton.activeSelf);
+		Assert.Equal("A new pack!", opener.packCountLabel.text);
+		opener.OnOpenPacks();
+		Frames(3f);
 
+		Assert.Empty(Messages());
+		Assert.Equal(6, account.Inventory.Count(i => i.ItemClass == "Card"));
 		Assert.False(opener.openButton.activeSelf);
 		Assert.False(opener.ButtonVisible);
 	}

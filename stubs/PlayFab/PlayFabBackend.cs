@@ -168,7 +168,7 @@ namespace PlayFab
 		public static GetUserInventoryResult GetUserInventory()
 		{
 			PlayFabAccount account = Current;
-			return new GetUserInventoryResult { Inventory = account.Inventory.ToList(), VirtualCurrency = new Dictionary<string, int>(account.Currency) };
+			return new GetUserInventoryResult { Inventory = account.Inventory.Select(Copy).ToList(), VirtualCurrency = new Dictionary<string, int>(account.Currency) };
 		}
 
 		public static GetUserDataResult GetUserReadOnlyData(GetUserDataRequest request)
@@ -238,7 +238,13 @@ namespace PlayFab
 			if (account.Currency[request.VirtualCurrency] < price)
 				throw new PlayFabException(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
 			account.Currency[request.VirtualCurrency] -= (int)price;
-			return new PurchaseItemResult { Items = new List<ItemInstance> { Grant(account, item.ItemId) } };
+			return new PurchaseItemResult { Items = new List<ItemInstance> { Copy(Grant(account, item.ItemId)) } };
+		}
+
+		/// <summary>The client gets its own copy of an item, never the backend's object.</summary>
+		private static ItemInstance Copy(ItemInstance item)
+		{
+			return JsonWrapper.DeserializeObject<ItemInstance>(JsonWrapper.SerializeObject(item));
 		}
 
 		// ---- cloud script ----
