@@ -67,9 +67,9 @@ public class PVPPlayer : Player {
       PlayEvents.restartPlayHandler += RestartPlayHandler;
 
       DeckDefinition deckDef;
-      // Card data sent as JSON takes priority; the deck file is used only when no card data
-      // arrived.
-      if (jsonCardData != null)
+      // Card data sent as JSON takes priority; a deck-file deck has no card list, which arrives
+      // as the JSON text "null", and its deck file is used then.
+      if (jsonCardData != null && jsonCardData != "null")
          deckDef = new DeckDefinition (null, null, (JsonArray) JsonWrapper.DeserializeObject (jsonCardData), null);
       else
          deckDef = new DeckDefinition (null, null, null, null, jsonFile);

@@ -65,16 +65,11 @@ public class OnlineMatchTests : GameTest
 	GameObject remote;
 	PhotonPlayer rival;
 
-	static string RivalDeck()
-	{
-		return ((JsonObject)JsonWrapper.DeserializeObject(Resources.Load<TextAsset>("Decks/water/deck").text))["cards"].ToString();
-	}
-
 	void StartOnline(bool master = true)
 	{
 		SignIn(Account());
 		GameManager.PLAY_MODE = GameMode.PVP_RANDOM;
-		GameManager.PLAYERDECKDEFINITION = GameManager.GetDecks()[0];
+		GameManager.PLAYERDECKDEFINITION = GameManager.GetDeck(1);
 		PhotonNetwork.ConnectUsingSettings("1.0");
 		if (master) {
 			PhotonNetwork.CreateRoom("room", new RoomOptions { MaxPlayers = 2 }, null);
@@ -88,7 +83,8 @@ public class OnlineMatchTests : GameTest
 		EngineHost.RunFrames(2);
 		manager = Find<PVPRealtimePlayManager>();
 		remote = PhotonHost.RemoteInstantiate("NetworkPlayer", rival);
-		PhotonHost.RemoteRPC(remote, "SetupOpponent", "water", RivalDeck(), "rival-id");
+		// The rival's client sends what this one sends for its starter deck, a deck file.
+		PhotonHost.RemoteRPC(remote, "SetupOpponent", PhotonNetwork.SentRPCs[0].Item3);
 		EngineHost.RunFrame();
 	}
 
@@ -97,13 +93,13 @@ public class OnlineMatchTests : GameTest
 	{
 		StartOnline();
 		Player me = Scenes.Side(1), them = Scenes.Side(2);
-		Assert.Equal("SetupOpponent", PhotonNetwork.SentRPCs[0].Item2);
+		Assert.Equal(new object[] { "fire", "null" }, PhotonNetwork.SentRPCs[0].Item3.Take(2));
 		Assert.Equal("Rival", them.screenName.text);
 		Assert.Equal("Rival", GameManager.OPPONENT.Name);
 
-		PhotonHost.RemoteRPC(remote, "MakeOpponentMove", "water_serpent", 2, PhotonNetwork.time);
+		PhotonHost.RemoteRPC(remote, "MakeOpponentMove", "fire_drake", 2, PhotonNetwork.time);
 		Frames(1f);
-		Assert.Equal("water_serpent", Scenes.Lanes()[1].GetChannelCards(them, true).Single().GetCardDefinition().GetID());
+		Assert.Equal("fire_drake", Scenes.Lanes()[1].GetChannelCards(them, true).Single().GetCardDefinition().GetID());
 
 		PlayerCard played = Scenes.PlayACard(me);
 		Assert.Equal("MakeOpponentMove", PhotonNetwork.SentRPCs.Last().Item2);
