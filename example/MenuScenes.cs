@@ -147,7 +147,8 @@ public static partial class Scenes
 		gameOver.drawDisplay = Obj("Draw", main);
 		gameOver.playerName = Label(main, "Player Name");
 		gameOver.opponentName = Label(main, "Opponent Name");
-		main.AddComponent<MenuHandler>();
+		ResetPhotonRoom reset = MenuButton(main, "Continue", "MainMenu").gameObject.AddComponent<ResetPhotonRoom>();
+		UIEventListener.Get(reset.gameObject).onClick += go => reset.ResetRooom();
 	}
 
 	/// <summary>A click on the object, as the player's tap would give.</summary>

@@ -20,6 +20,23 @@ public static partial class Scenes
 		return Obj(name, parent).AddComponent<T>();
 	}
 
+	/// <summary>A button that asks the scene's MenuHandler on Main for a scene; the handler is added where the scene has none.</summary>
+	public static MenuButton MenuButton(GameObject main, string name, string message)
+	{
+		MenuButton button = Add<MenuButton>(main, name);
+		button.menuHandler = main.GetComponent<MenuHandler>() ?? main.AddComponent<MenuHandler>();
+		button.message = message;
+		return button;
+	}
+
+	/// <summary>A tap on the object, as NGUI sends it: press, release, click.</summary>
+	public static void Tap(GameObject target)
+	{
+		target.SendMessage("OnPress", true);
+		target.SendMessage("OnPress", false);
+		target.SendMessage("OnClick");
+	}
+
 	public static UILabel Label(GameObject parent, string name) { return Add<UILabel>(parent, name); }
 	public static UISprite Sprite(GameObject parent, string name) { return Add<UISprite>(parent, name); }
 
@@ -158,11 +175,8 @@ public static partial class Scenes
 	static void BuildMainMenu()
 	{
 		GameObject main = MainObject();
-		MenuHandler menu = main.AddComponent<MenuHandler>();
 		foreach (string message in new[] { "PlaySelection", "Collection", "Store", "Leaderboard" }) {
-			MenuButton button = Add<MenuButton>(main, message + " Button");
-			button.menuHandler = menu;
-			button.message = message;
+			MenuButton(main, message + " Button", message);
 		}
 		NewsManager news = Add<NewsManager>(main, "News");
 		news.msgWindowPrefab = MsgWindowPrefab;

@@ -189,7 +189,13 @@ public class PVPMultiplayer : PhotonUtils
             return;
         }
 
+        foreach (Challenge challenge in challenges)
+        {
+            if (challenge.playerRef != null) { Destroy(challenge.playerRef); }
+        }
         challenges.Clear();
+        challengeRows.transform.parent.gameObject.SetActive(false);
+        playerJoined = null;
         opponentName = friendName;
         goToDeckSelectionScene = true;
         GameManager.PLAY_MODE = GameMode.PVP_FRIENDS;
@@ -243,10 +249,11 @@ public class PVPMultiplayer : PhotonUtils
     }
 
     /// <summary>
-    /// After a match: leaves its room and goes back online.
+    /// After a match: ends friends mode, leaves the match room and goes back online.
     /// </summary>
     public void GameEnd()
     {
+        if (GameManager.PLAY_MODE == GameMode.PVP_FRIENDS) { GameManager.PLAY_MODE = GameMode.REALTIME; }
         PhotonNetwork.LeaveRoom();
         GoOnline();
     }

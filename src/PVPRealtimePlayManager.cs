@@ -203,6 +203,7 @@ public class PVPRealtimePlayManager : PlayManager {
         else{
             Application.LoadLevel("MainMenu");
         }
+        PVPMultiplayer.Instance.GameEnd();
     }
     
 	void OnLeftRoom() {

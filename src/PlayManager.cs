@@ -328,5 +328,6 @@ public class PlayManager : MonoBehaviour {
 		UnityEngine.Analytics.Analytics.CustomEvent(modeToSendAnalytics+":Quit", new Dictionary<string,object> {{"ticks",ticks}});
         PlayEvents.ResetEvents();
 		Application.LoadLevel("MainMenu");
+		PVPMultiplayer.Instance.GameEnd();
 	}
 }

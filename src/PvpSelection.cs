@@ -46,6 +46,6 @@ public class PvpSelection : MonoBehaviour
 
     public void OnBackToMenu()
     {
-        PVPMultiplayer.Instance.LeaveCurrentRoom(null);
+        PVPMultiplayer.Instance.GameEnd();
     }
 }

@@ -142,7 +142,7 @@ public class IncomingChallengeTests : GameTest
 	}
 
 	[Fact]
-	public void AcceptingAChallengeTakesThePlayerToChooseADeckForTheFriendMatch()
+	public void AcceptingAChallengeLeadsToTheFriendMatchAndQuittingItEndsFriendsMode()
 	{
 		Online();
 		PhotonHost.RemoteJoins("Bea");
@@ -151,6 +151,9 @@ public class IncomingChallengeTests : GameTest
 		Row("Bea").Accept();
 		EngineHost.RunFrame();
 
+		Assert.Empty(Object.FindObjectsOfType<ChallengeAcceptReject>());
+		Assert.Null(Find<ChallengeNotificationWindow>());
+		Assert.Null(multiplayer.playerJoined);
 		Assert.Equal("ChallengeAccepted", PhotonNetwork.SentRPCs.Last().Item2);
 		Assert.Equal(GameMode.PVP_FRIENDS, GameManager.PLAY_MODE);
 		Assert.Equal("PlaySelection", EngineHost.ActiveScene);
@@ -161,6 +164,14 @@ public class IncomingChallengeTests : GameTest
 		EngineHost.RunFrame();
 		Assert.Equal("BeginGame", PhotonNetwork.SentRPCs.Last().Item2);
 		Assert.Equal("PvPRealtime", EngineHost.ActiveScene);
+
+		Find<PVPRealtimePlayManager>().QuitOK();
+		EngineHost.RunFrame();
+		Assert.Equal(GameManager.PLAYFAB_USER.PlayFabId, PhotonNetwork.room.Name);
+		Application.LoadLevel("PlaySelection");
+		EngineHost.RunFrames(2);
+		Assert.True(Find<PlaySelection>().baseButton.activeSelf);
+		Assert.False(Find<PlayerSelection>().multiplayer.activeSelf);
 	}
 
 	[Fact]

@@ -46,7 +46,7 @@ public class MatchmakingTests : GameTest
 	}
 
 	[Fact]
-	public void AnOpenRoomIsJoinedAndGoingBackLeavesIt()
+	public void AnOpenRoomIsJoinedAndGoingBackReturnsToTheOwnRoom()
 	{
 		PhotonHost.RemoteCreatesRoom("theirs", "Rival");
 		LookForAnOpponent();
@@ -55,7 +55,7 @@ public class MatchmakingTests : GameTest
 
 		Find<PlayerSelection>().OnBackToMenu();
 
-		Assert.Null(PhotonNetwork.room);
+		Assert.Equal(GameManager.PLAYFAB_USER.PlayFabId, PhotonNetwork.room.Name);
 	}
 }
 
@@ -109,6 +109,15 @@ public class OnlineMatchTests : GameTest
 
 		Assert.Equal(PlayResult.WIN, GameManager.PLAY_RESULT);
 		Assert.Null(PhotonNetwork.room);
+
+		EngineHost.RunFrame();
+		Scenes.Tap(GameObject.Find("Continue"));
+		EngineHost.RunFrame();
+		Assert.Equal("MainMenu", EngineHost.ActiveScene);
+		Assert.Equal(GameManager.PLAYFAB_USER.PlayFabId, PhotonNetwork.room.Name);
+		PhotonHost.RemoteJoins("Bea");
+		EngineHost.RunFrame();
+		Assert.Single(Object.FindObjectsOfType<ChallengeAcceptReject>());
 	}
 
 	[Fact]

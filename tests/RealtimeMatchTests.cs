@@ -197,8 +197,10 @@ public class RealtimeMatchTests : MatchTest
 	}
 
 	[Fact]
-	public void QuittingAsksFirstThenLeavesForTheMenu()
+	public void QuittingAsksFirstThenLeavesForTheMenuInTheOwnRoom()
 	{
+		SignIn(Account());
+		PhotonNetwork.LeaveRoom(); // as a random search that fell back to a robot leaves it
 		StartMatch();
 		PVPMultiplayer.wait = true;
 
@@ -208,6 +210,7 @@ public class RealtimeMatchTests : MatchTest
 		EngineHost.RunFrame();
 
 		Assert.Equal("MainMenu", EngineHost.ActiveScene);
+		Assert.Equal(GameManager.PLAYFAB_USER.PlayFabId, PhotonNetwork.room.Name);
 		Assert.False(PVPMultiplayer.wait);
 	}
 }
