@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A card in the collection browser: its owned count, the copies of it in the deck or crafting
-/// list, and whether the list may take another copy. A click adds a copy to the list.
+/// list, and whether the list may take another copy (greyed when not). A click asks the list to
+/// add a copy, and the list says why it refuses.
 /// </summary>
 public class BrowsedCard : MonoBehaviour
 {
@@ -14,7 +15,6 @@ public class BrowsedCard : MonoBehaviour
     private UILabel countLabel;
     private int count;
     private int used;
-    private bool allowed = true;
 
     public bool IsStrategyCard { get { return strategyCard != null; } }
 
@@ -89,7 +89,6 @@ public class BrowsedCard : MonoBehaviour
 
     private void SetAllowed(bool allowed)
     {
-        this.allowed = allowed;
         foreach (UIWidget widget in GetComponentsInChildren<UIWidget>(true))
         {
             widget.alpha = allowed ? 1f : 0.4f;
@@ -98,7 +97,7 @@ public class BrowsedCard : MonoBehaviour
 
     void OnClick()
     {
-        if (allowed && list.gameObject.activeSelf)
+        if (list.gameObject.activeSelf)
         {
             list.AddCard(this);
         }

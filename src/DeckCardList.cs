@@ -159,6 +159,7 @@ public class DeckCardList : MonoBehaviour
         Clear();
         crafting = true;
         selectedCardsLabel.text = "Selected Cards:0";
+        CheckIfCraftingIsAllowed();
     }
 
     public void CheckIfCraftingIsAllowed()
@@ -171,6 +172,12 @@ public class DeckCardList : MonoBehaviour
         if (deckId == null && collectionBrowser.decks.Count >= Config.MAX_DECK_COUNT)
         {
             Helper.ShowMessage(GameObject.Find("Main"), msgWindowPrefab, "You can keep at most " + Config.MAX_DECK_COUNT + " decks.");
+            return;
+        }
+        // A match deals a hand of 5 playing cards from the deck; combo cards are not dealt.
+        if (cards.Values.Where(c => !c.IsStrategyCard).Sum(c => counts[c.GetId()]) < 5)
+        {
+            Helper.ShowMessage(GameObject.Find("Main"), msgWindowPrefab, "A deck needs at least 5 cards that are not combo cards, a full hand.");
             return;
         }
         string name = deckName.value;

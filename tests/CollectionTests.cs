@@ -92,14 +92,13 @@ public class CollectionTests : GameTest
 	[Fact]
 	public void APlayerBuildsSavesReopensAndDeletesADeck()
 	{
-		OwnCards("fire_imp", "fire_imp", "fire_drake", "inferno");
+		OwnCards("fire_imp", "fire_imp", "fire_drake", "fire_drake", "stone_golem", "inferno");
 		OpenCollection();
 		browser.SwitchToDeckBuilder();
-		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
-		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
-		Scenes.Click(Scenes.Browsed("inferno").gameObject);
+		foreach (string id in new[] { "fire_imp", "fire_imp", "inferno", "fire_drake", "fire_drake", "stone_golem" })
+			Scenes.Click(Scenes.Browsed(id).gameObject);
 		Assert.Equal("0", Count(Scenes.Browsed("fire_imp")));
-		Assert.Equal(2, list.cardGrid.transform.childCount);
+		Assert.Equal(4, list.cardGrid.transform.childCount);
 
 		list.transform.Find("Cards/fire_imp").SendMessage("OnClick");
 		Frames(0.5f);
@@ -128,18 +127,40 @@ public class CollectionTests : GameTest
 	[Fact]
 	public void ASavedDeckIsOfferedInThePlaySelection()
 	{
-		OwnCards("fire_imp", "fire_imp", "fire_drake", "inferno");
+		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake");
 		OpenCollection();
 		browser.SwitchToDeckBuilder();
-		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		foreach (string id in new[] { "fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake" })
+			Scenes.Click(Scenes.Browsed(id).gameObject);
 		list.deckName.value = "Blaze";
 		list.SaveDeck();
 		Frames(0.5f);
 
 		Application.LoadLevel("PlaySelection");
 		Until(() => Object.FindObjectsOfType<DeckDisplay>().Length > 0);
+		Scenes.Click(Object.FindObjectsOfType<DeckDisplay>().Single(d => d.deckDef.Name == "Blaze").gameObject);
+		Scenes.Click(Scenes.Opponent("Ember"));
+		Until(() => EngineHost.ActiveScene == "RealTime");
+		EngineHost.RunFrames(2);
 
-		Assert.Equal("Blaze", Object.FindObjectsOfType<DeckDisplay>().Single().deckDef.Name);
+		Assert.Equal(5, Scenes.Hand(Scenes.Side(1)).Count);
+	}
+
+	[Fact]
+	public void ADeckShorterThanAHandIsNotSaved()
+	{
+		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "inferno");
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		foreach (string id in new[] { "fire_imp", "fire_imp", "fire_imp", "fire_drake", "inferno" })
+			Scenes.Click(Scenes.Browsed(id).gameObject);
+
+		list.SaveDeck();
+		Frames(0.5f);
+
+		Assert.Contains("A deck needs at least 5 cards that are not combo cards, a full hand.", Messages());
+		Assert.False(account.ReadOnlyData.ContainsKey("decks"));
+		Assert.Empty(browser.deckList.decks);
 	}
 
 	[Fact]
@@ -151,7 +172,7 @@ public class CollectionTests : GameTest
 		for (int i = 0; i < 3; i++) Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
 		Assert.Equal(0.4f, Scenes.Browsed("fire_imp").GetComponentInChildren<UILabel>().alpha);
 
-		list.AddCard(Scenes.Browsed("fire_imp"));
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
 
 		Assert.Contains("A deck can hold at most 3 copies of a card.", Messages());
 		Assert.Equal("1", Count(Scenes.Browsed("fire_imp")));
@@ -165,7 +186,7 @@ public class CollectionTests : GameTest
 		browser.SwitchToDeckBuilder();
 		Scenes.Click(Scenes.Browsed("trinity").gameObject);
 
-		list.AddCard(Scenes.Browsed("trinity"));
+		Scenes.Click(Scenes.Browsed("trinity").gameObject);
 
 		Assert.Contains("Trinity - Combo can be in a deck only once.", Messages());
 	}
@@ -177,7 +198,7 @@ public class CollectionTests : GameTest
 		OpenCollection();
 		browser.SwitchToDeckBuilder();
 		foreach (string id in new[] { "fire_imp", "fire_drake", "ash_walker" })
-			for (int i = 0; i < 3; i++) list.AddCard(Scenes.Browsed(id));
+			for (int i = 0; i < 3; i++) Scenes.Click(Scenes.Browsed(id).gameObject);
 
 		Assert.Equal(new[] { "A deck can hold at most 8 Fire cards." }, Messages());
 		Assert.Equal("1", Count(Scenes.Browsed("ash_walker")));
@@ -191,7 +212,7 @@ public class CollectionTests : GameTest
 		browser.SwitchToDeckBuilder();
 		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
 
-		list.AddCard(Scenes.Browsed("fire_imp"));
+		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
 
 		Assert.Contains("You have no more copies of Fire Imp.", Messages());
 	}

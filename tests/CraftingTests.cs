@@ -43,6 +43,7 @@ public class CraftingTests : GameTest
 		Assert.Equal(new[] { 10, 1 }, new[] { account.Currency["SL"], account.Currency["GL"] });
 		Assert.Equal(new[] { 10, 1 }, new[] { GameManager.USERWALLET["SL"], GameManager.USERWALLET["GL"] });
 		Assert.Equal("Selected Cards:0", controller.selectedCardsLabel.text);
+		Assert.False(list.craftButton.activeSelf);
 		Assert.DoesNotContain(Scenes.Page(), c => c.GetId() == "fire_imp" || c.GetId() == "water_sprite");
 	}
 
