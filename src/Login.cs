@@ -3,8 +3,8 @@ using PlayFab.ClientModels;
 using UnityEngine;
 
 /// <summary>
-/// Log-in form beside Signup: logs in by email and password, stores the session, fetches the user
-/// and goes on to the main menu.
+/// Log-in form beside Signup: logs in by email and password, stores the session, links the device
+/// as sign-up does, fetches the user and goes on to the main menu.
 /// </summary>
 public class Login : MonoBehaviour
 {
@@ -36,6 +36,7 @@ public class Login : MonoBehaviour
         PlayFabClientAPI.LoginWithEmailAddress(request, (result) =>
         {
             GameManager.StoreSession(result.SessionTicket);
+            GameManager.LinkDeviceToPlayfabAccount();
             GameManager.FetchAndSetPlayFabUser(LoadNextLevel, DisplayErrorMessage);
         }, DisplayErrorMessage);
     }

@@ -81,6 +81,8 @@ public class PlayerAI : Player {
          yield return 1;
       }
       card.PlayCardOnChannel (channel);
+      // A scripted tutorial play opened this lane; it is closed again for the player's steps.
+      channel.isPlayableForTutorial = false;
    }
    Channel PickChannelForCard (PlayerCard cardToPlay) {
       CardDefinition cardDefinition = cardToPlay.GetCardDefinition ();

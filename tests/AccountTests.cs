@@ -100,17 +100,22 @@ public class AccountTests : GameTest
 		}
 	}
 
+	static void LogIn(string email, string password)
+	{
+		LoginManager loginManager = AppStart();
+		loginManager.ShowLogin();
+		EngineHost.RunFrame();
+		loginManager.login.email.text = email;
+		loginManager.login.passwordInput.value = password;
+		loginManager.login.Submit();
+	}
+
 	[Fact]
 	public void APlayerLogsInAndGoesToTheMenu()
 	{
 		PlayFabAccount account = Account();
-		LoginManager loginManager = AppStart();
-		loginManager.ShowLogin();
-		EngineHost.RunFrame();
-		loginManager.login.email.text = "ANN@example.com";
-		loginManager.login.passwordInput.value = "secret123";
 
-		loginManager.login.Submit();
+		LogIn("ANN@example.com", "secret123");
 		Until(() => EngineHost.ActiveScene == "MainMenu");
 
 		Assert.Equal(account.PlayFabId, GameManager.PLAYFAB_USER.PlayFabId);
@@ -124,13 +129,8 @@ public class AccountTests : GameTest
 	public void AFailedLoginShowsTheErrorAndStays(string email, string password)
 	{
 		Account();
-		LoginManager loginManager = AppStart();
-		loginManager.ShowLogin();
-		EngineHost.RunFrame();
-		loginManager.login.email.text = email;
-		loginManager.login.passwordInput.value = password;
 
-		loginManager.login.Submit();
+		LogIn(email, password);
 		Frames(1f);
 
 		Assert.Contains("Bummer! You entered wrong Email/Password. Please try again.", Messages());
@@ -175,10 +175,12 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void ARejectedSessionFallsBackToTheLinkedDevice()
+	public void ARejectedSessionFallsBackToTheDeviceLinkedAtTheLastLogIn()
 	{
 		PlayFabAccount account = Account();
-		account.DeviceIds.Add(SystemInfo.deviceUniqueIdentifier);
+		Account("bob@example.com", "Bob").DeviceIds.Add(SystemInfo.deviceUniqueIdentifier); // Bob signed up on this device after Ann
+		LogIn("ann@example.com", "secret123");
+		Until(() => EngineHost.ActiveScene == "MainMenu");
 
 		Launch(account, "expired-ticket");
 

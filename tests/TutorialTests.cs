@@ -67,5 +67,14 @@ public class TutorialTests : GameTest
 		Assert.Equal(0, tutorial.index);
 		Assert.Empty(Scenes.Lanes().SelectMany(l => l.GetChannelCards(me, true)));
 		Assert.Equal(5, Scenes.Hand(me).Count);
+
+		Scenes.Drag(Card("00000001-Card-fire_imp"), Scenes.Lanes()[0]);
+		Frames(1f);
+		tutorial.OnContinue();
+		Frames(1f);
+		Scenes.Drag(other, Scenes.Lanes()[1]);
+
+		Assert.Equal(2, tutorial.index);
+		Assert.Empty(Scenes.Lanes()[1].GetChannelCards(me, true));
 	}
 }
