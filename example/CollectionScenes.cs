@@ -70,6 +70,7 @@ public static partial class Scenes
 		browser.welcomePanel = Obj("Welcome Panel", main);
 		browser.welcomePanel.SetActive(false);
 		browser.welcome = Obj("Welcome", browser.welcomePanel);
+		MenuButton(main, "Crafting Tutorial", "Crafting Tutorial", browser.welcome);
 		browser.loaderPrefab = LoaderPrefab;
 		browser.msgWindowPrefab = MsgWindowPrefab;
 		browser.seriesRoot = Obj("Series", main);
@@ -81,8 +82,10 @@ public static partial class Scenes
 		browser.raritySelector = Filter(main, "Rarity", "ANY", "Basic", "Rare", "Legendary");
 		browser.nextButton = Obj("Next", main);
 		browser.prevButton = Obj("Prev", main);
-		browser.beginCraftingButton = Obj("Begin Crafting", main);
+		browser.beginCraftingButton = MenuButton(main, "Begin Crafting", "Crafting").gameObject;
 		browser.openPacksButton = Obj("Open Packs", main);
+		browser.openPacksButton.SetActive(false);
+		MenuButton(main, "Back", "MainMenu");
 
 		DeckCardList list = Add<DeckCardList>(main, "Deck Card List");
 		list.cardGrid = Add<UIGrid>(list.gameObject, "Cards");

@@ -13,6 +13,7 @@ public static partial class Scenes
 		deck.deckNameLabel = Label(DeckDisplayPrefab, "Name");
 		deck.deckDescLabel = Label(DeckDisplayPrefab, "Desc");
 		deck.highlightSprite = Sprite(DeckDisplayPrefab, "Highlight");
+		deck.highlightSprite.gameObject.SetActive(false);
 		deck.deckImage = Sprite(DeckDisplayPrefab, "Image");
 
 		PlayerDisplayPrefab = EngineHost.Prefab("PlayerDisplay");
@@ -20,6 +21,7 @@ public static partial class Scenes
 		player.playerNameLabel = Label(PlayerDisplayPrefab, "Name");
 		player.playerDescLabel = Label(PlayerDisplayPrefab, "Desc");
 		player.highlightSprite = Sprite(PlayerDisplayPrefab, "Highlight");
+		player.highlightSprite.gameObject.SetActive(false);
 		player.lockImage = Obj("Lock", PlayerDisplayPrefab);
 
 		EngineHost.Scenes["PlaySelection"] = BuildPlaySelection;
@@ -43,6 +45,7 @@ public static partial class Scenes
 		PlaySelection selection = main.AddComponent<PlaySelection>();
 		selection.audioHandler = Transition(main);
 		selection.baseButton = Obj("Base Button", main);
+		MenuButton(main, "Back", "MainMenu");
 
 		PlayerSelection players = Add<PlayerSelection>(main, "Player Selection");
 		players.playerModeSelector = Obj("Player Mode", main);

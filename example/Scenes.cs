@@ -20,10 +20,10 @@ public static partial class Scenes
 		return Obj(name, parent).AddComponent<T>();
 	}
 
-	/// <summary>A button that asks the scene's MenuHandler on Main for a scene; the handler is added where the scene has none.</summary>
-	public static MenuButton MenuButton(GameObject main, string name, string message)
+	/// <summary>A button (on Main or the given parent) that asks the scene's MenuHandler on Main for a scene; the handler is added where the scene has none.</summary>
+	public static MenuButton MenuButton(GameObject main, string name, string message, GameObject parent = null)
 	{
-		MenuButton button = Add<MenuButton>(main, name);
+		MenuButton button = Add<MenuButton>(parent ?? main, name);
 		button.menuHandler = main.GetComponent<MenuHandler>() ?? main.AddComponent<MenuHandler>();
 		button.message = message;
 		return button;
@@ -196,7 +196,7 @@ public static partial class Scenes
 	static void BuildLeaderboard()
 	{
 		GameObject main = MainObject();
-		main.AddComponent<MenuHandler>();
+		MenuButton(main, "Back", "MainMenu");
 		LeaderboardBrowser browser = main.AddComponent<LeaderboardBrowser>();
 		browser.msgWindowPrefab = MsgWindowPrefab;
 		browser.loaderPrefab = LoaderPrefab;

@@ -47,7 +47,7 @@ public static partial class Scenes
 		gold.promptWindowPrefab = PromptPrefab;
 
 		GameObject main = MainObject();
-		main.AddComponent<MenuHandler>();
+		MenuButton(main, "Back", "MainMenu");
 		QuestRewardDisplay quest = main.AddComponent<QuestRewardDisplay>();
 		quest.rewardLabel = Label(main, "Reward");
 		quest.msgWindowPrefab = MsgWindowPrefab;

@@ -15,8 +15,13 @@ public class CraftingTests : GameTest
 		Grant(account, "water_sprite", 3);
 		account.ReadOnlyData["decks"] = "[{\"id\":\"d1\",\"name\":\"Mine\",\"cards\":[{\"card\":\"fire_imp\",\"count\":2}]}]";
 		Helper.SetPreference(GameManager.PREFKEY_CLAIMED_STARTER_BUNDLE, 1);
-		Application.LoadLevel(scene);
+		Application.LoadLevel(scene == "Crafting" ? "DeckBuilder" : scene);
 		EngineHost.RunFrame();
+		if (scene == "Crafting") {
+			Until(() => Find<Loading>() == null);
+			Scenes.Tap(GameObject.Find("Begin Crafting"));
+			EngineHost.RunFrame();
+		}
 		Until(() => Find<Loading>() == null && Scenes.Page().Count > 0);
 		list = Find<CollectionBrowser>().cardList;
 	}

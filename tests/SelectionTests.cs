@@ -27,11 +27,12 @@ public class SelectionTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("PlaySelection", "PlaySelection")]
-	[InlineData("Collection", "DeckBuilder")]
-	public void AMenuButtonLoadsItsScene(string message, string scene)
+	[InlineData("MainMenu", "PlaySelection", "PlaySelection")]
+	[InlineData("MainMenu", "Collection", "DeckBuilder")]
+	[InlineData("Leaderboard", "MainMenu", "MainMenu")]
+	public void AMenuButtonLoadsItsScene(string from, string message, string scene)
 	{
-		EngineHost.LoadScene("MainMenu");
+		EngineHost.LoadScene(from);
 		EngineHost.RunFrame();
 
 		Object.FindObjectsOfType<MenuButton>().First(b => b.message == message).gameObject.SendMessage("OnPress", true);
