@@ -26,6 +26,15 @@ public class CollectionTests : GameTest
 		Helper.SetPreference(GameManager.PREFKEY_CLAIMED_STARTER_BUNDLE, 1);
 	}
 
+	/// <summary>Owns the cards and taps each into a new deck.</summary>
+	void BuildDeck(params string[] cards)
+	{
+		OwnCards(cards);
+		OpenCollection();
+		browser.SwitchToDeckBuilder();
+		foreach (string id in cards) Scenes.Click(Scenes.Browsed(id).gameObject);
+	}
+
 	static string Count(BrowsedCard card) { return card.transform.Find("Counter/Count").GetComponent<UILabel>().text; }
 
 	[Fact]
@@ -92,11 +101,7 @@ public class CollectionTests : GameTest
 	[Fact]
 	public void APlayerBuildsSavesReopensAndDeletesADeck()
 	{
-		OwnCards("fire_imp", "fire_imp", "fire_drake", "fire_drake", "stone_golem", "inferno");
-		OpenCollection();
-		browser.SwitchToDeckBuilder();
-		foreach (string id in new[] { "fire_imp", "fire_imp", "inferno", "fire_drake", "fire_drake", "stone_golem" })
-			Scenes.Click(Scenes.Browsed(id).gameObject);
+		BuildDeck("fire_imp", "fire_imp", "inferno", "fire_drake", "fire_drake", "stone_golem");
 		Assert.Equal("0", Count(Scenes.Browsed("fire_imp")));
 		Assert.Equal(4, list.cardGrid.transform.childCount);
 
@@ -127,11 +132,7 @@ public class CollectionTests : GameTest
 	[Fact]
 	public void ASavedDeckIsOfferedInThePlaySelection()
 	{
-		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake");
-		OpenCollection();
-		browser.SwitchToDeckBuilder();
-		foreach (string id in new[] { "fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake" })
-			Scenes.Click(Scenes.Browsed(id).gameObject);
+		BuildDeck("fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake");
 		list.deckName.value = "Blaze";
 		list.SaveDeck();
 		Frames(0.5f);
@@ -149,11 +150,7 @@ public class CollectionTests : GameTest
 	[Fact]
 	public void ADeckShorterThanAHandIsNotSaved()
 	{
-		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "inferno");
-		OpenCollection();
-		browser.SwitchToDeckBuilder();
-		foreach (string id in new[] { "fire_imp", "fire_imp", "fire_imp", "fire_drake", "inferno" })
-			Scenes.Click(Scenes.Browsed(id).gameObject);
+		BuildDeck("fire_imp", "fire_imp", "fire_imp", "fire_drake", "inferno");
 
 		list.SaveDeck();
 		Frames(0.5f);

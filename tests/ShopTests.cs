@@ -131,4 +131,62 @@ public class ShopTests : GameTest
 		Assert.Equal(new[] { 80, 7 }, new[] { GameManager.USERWALLET["SL"], GameManager.USERWALLET["GL"] });
 		Assert.Equal(new[] { 80, 7 }, new[] { account.Currency["SL"], account.Currency["GL"] });
 	}
+
+	[Fact]
+	public void TheStoreListsWhatTheCatalogSells()
+	{
+		OpenStore(0);
+
+		Assert.Equal(new[] { "booster_pack" }, Find<ItemSelector>().transform.parent.Find("Booster Packs/Items").GetComponentsInChildren<ItemDisplay>().Select(d => d.storeItem.ItemId()));
+		Assert.Equal(new[] { "deck_fire", "deck_water" }, Object.FindObjectsOfType<DeckItemDisplay>().Where(d => !(d is DeckLevelItemDisplay)).Select(d => d.storeItem.ItemId()).OrderBy(i => i));
+		Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<DeckLevelItemDisplay>().Select(d => ((PlayFab.SLModels.DeckLevelStoreItem)d.storeItem).level).OrderBy(l => l));
+		Assert.Equal(2, Object.FindObjectsOfType<GoldItemDisplay>().Length);
+		Assert.Equal(new[] { "10", "300" }, new[] { Scenes.Item<BoosterPackItemDisplay>("booster_pack").goldCostLabel.text, Scenes.Item<DeckItemDisplay>("deck_water").goldCostLabel.text });
+	}
+
+	[Fact]
+	public void BoosterPacksAreBoughtWithGold()
+	{
+		OpenStore(0, 50);
+		BoosterPackItemDisplay pack = Scenes.Item<BoosterPackItemDisplay>("booster_pack");
+		pack.OnMore();
+		pack.OnMore();
+		pack.OnLess();
+		pack.OnMore();
+		Assert.Equal("30", pack.goldCostLabel.text);
+		Assert.Equal("Buy 3", pack.buyLabel.text);
+
+		pack.OnClickBuy();
+		Assert.StartsWith("prompt: Are you sure you want to buy 3 booster pack(s) for 30 Gold Coins?", Scenes.Screen().Last());
+		Scenes.Confirm();
+		Frames(1f);
+
+		Assert.Equal(3, account.Inventory.Count(i => i.ItemClass == "BoosterPack"));
+		Assert.Equal(20, account.Currency["GL"]);
+		Assert.Equal(20, GameManager.USERWALLET["GL"]);
+		Assert.Equal(3, account.QuestEvents["boughtBoosterPack"]);
+		Assert.Contains(Scenes.Screen(), l => l.StartsWith("prompt: Congratulations! you've successfully bought 3 booster packs!"));
+	}
+
+	[Fact]
+	public void WithTooLittleGoldThePurchaseIsRefused()
+	{
+		OpenStore(0, 15);
+		BoosterPackItemDisplay pack = Scenes.Item<BoosterPackItemDisplay>("booster_pack");
+		pack.OnMore();
+
+		pack.OnClickBuy();
+
+		Assert.Contains("Blimey! You don't have enough Gold Coins at the moment. Try crafting to earn more Gold Coins or purchase some below.", Messages());
+		Assert.Empty(Object.FindObjectsOfType<PromptWindow>());
+
+		account.Currency["GL"] = 5;
+		pack.OnLess();
+		pack.OnClickBuy();
+		Scenes.Confirm();
+		Frames(1f);
+		Assert.Contains(Messages(), m => m.Contains("InsufficientFunds"));
+		Assert.Empty(account.Inventory.Where(i => i.ItemClass == "BoosterPack"));
+		Assert.Equal(15, GameManager.USERWALLET["GL"]);
+	}
 }
