@@ -72,8 +72,6 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 		generateFacebookPlayfab = new Dictionary<string, string>();
 		inviteButton.gameObject.SetActive(false);
 		ToggleChallengeButton(false);
-		// Marks the play screen as busy while this panel is open; OnClickBack clears it.
-		playSelection.loadingLevel = true;
 	}
 
 	/// <summary>
@@ -81,6 +79,8 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 	/// panel only while it is visible.
 	/// </summary>
 	void OnEnable(){
+		// Marks the play screen as busy each time this panel opens; OnClickBack clears it.
+		playSelection.loadingLevel = true;
 		PVPMultiplayer.Instance.OnWaitingToJoin += DisplayStatusMessage;
 		PVPMultiplayer.Instance.OnTimerValue += OnTimerChange;
 	}
@@ -274,8 +274,8 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 		PlayFabClientAPI.ExecuteCloudScript(request,response=>{
 			Debug.Log(response.FunctionResult);
 			// The CloudScript result is compared as text to "true"; any other value, such as
-			// false, is shown as the friend being busy.
-			if(response.FunctionResult.ToString().ToLower().Equals("true")){
+			// false or none, is shown as the friend being busy.
+			if(response.FunctionResult != null && response.FunctionResult.ToString().ToLower().Equals("true")){
 			    // Leaving the current room with the friend's ID starts the challenge flow inside
 			    // PVPMultiplayer.
 			    PVPMultiplayer.Instance.LeaveCurrentRoom( selectedId );

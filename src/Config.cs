@@ -18,6 +18,8 @@ public static class Config {
 	public static string WEALTH_TYPE;
 	public static float HOVER_INTERVAL;
 	public static bool INVITE_ONLY_SIGNUP;
+	public static string VALIDATOR_EMAIL;
+	public static string VALIDATOR_PASSWORD;
 	public static float PVP_OPPONENT_TIMEOUT;
 	public static int AI_MOVE_PROBABILITY;
 	public static int DECK_MAX_DUPLICATE_COUNT;

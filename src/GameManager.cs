@@ -156,10 +156,10 @@ public class GameManager
         // Runs first because it also builds the per-player preference keys.
         SetPlayFabUser(info.AccountInfo);
         PLAYFAB_USER_STATS = info.PlayerStatistics;
+        PLAYFAB_USER_POINTS = 0;
         foreach (PlayFab.ClientModels.StatisticValue stat in PLAYFAB_USER_STATS)
         {
-            // Matched case-insensitively. If no "points" stat exists, the previous value is kept,
-            // not reset.
+            // Matched case-insensitively. If no "points" stat exists, the points stay at zero.
             if (stat.StatisticName.ToLower().Equals("points"))
             {
                 PLAYFAB_USER_POINTS = stat.Value;
@@ -175,8 +175,8 @@ public class GameManager
     public static void SetPlayFabUser(UserAccountInfo user)
     {
         PLAYFAB_USER = user;
-        // Throws if PrivateInfo or Email is null.
-        SetUserTracking(PLAYFAB_USER.PrivateInfo.Email.ToLower());
+        // An account with no email address is tracked with a null id.
+        SetUserTracking(PLAYFAB_USER.PrivateInfo?.Email?.ToLower());
     }
 
     public static void SetUserTracking(string gaUserId)

@@ -243,6 +243,8 @@ public class Helper {
 			Config.WEALTH_TYPE = (string)configObj["wealthType"];
 			Config.HOVER_INTERVAL = (float)((double)configObj["hoverInterval"]);
 			Config.INVITE_ONLY_SIGNUP = (bool)configObj["inviteOnlySignup"];
+			Config.VALIDATOR_EMAIL = (string)configObj["validatorEmail"];
+			Config.VALIDATOR_PASSWORD = (string)configObj["validatorPassword"];
 			Config.PVP_OPPONENT_TIMEOUT = (float)((double)configObj["pvpOpponentTimeout"]);
 			Config.AI_MOVE_PROBABILITY = (int)((ulong)configObj["aiMoveProbability"]);
 

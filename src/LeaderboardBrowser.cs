@@ -64,7 +64,8 @@ public class LeaderboardBrowser : MonoBehaviour {
 						MaxResultsCount = 25,
 						StatisticName = "tournament"
 					}, (GetLeaderboardResult res) => {
-						ShowItems(res.Leaderboard);
+						// A late answer after a switch to the other tab is dropped.
+						if (!tournamentButton.enabled) ShowItems(res.Leaderboard);
 					},
 					(PlayFabError error) => {
 						Helper.ShowPlayFabError(error, mainRoot, msgWindowPrefab);
@@ -73,6 +74,7 @@ public class LeaderboardBrowser : MonoBehaviour {
 				loader.StopLoading();
 			},
 			(PlayFabError err )=>{
+				loader.StopLoading();
 				Helper.ShowPlayFabError(err, mainRoot, msgWindowPrefab);
 			}
 		);
@@ -87,7 +89,7 @@ public class LeaderboardBrowser : MonoBehaviour {
 		firstTourneyTagline.gameObject.SetActive (false);
 		secondTourneyTagline.gameObject.SetActive (false);
 
-		loader.StartLoading ();
+		if (showLoader) loader.StartLoading ();
 		PlayFabClientAPI.GetLeaderboard(
 			new GetLeaderboardRequest{
 				StartPosition = 0,
@@ -95,7 +97,7 @@ public class LeaderboardBrowser : MonoBehaviour {
 				StatisticName = "points"
 			}, (GetLeaderboardResult response) => {
 				loader.StopLoading ();
-				ShowItems(response.Leaderboard);
+				if (!leaderboardButton.enabled) ShowItems(response.Leaderboard);
 			},
 			(PlayFabError error) => {
 				loader.StopLoading ();

@@ -62,8 +62,8 @@ public class LoginManager : MonoBehaviour
     {
         var registerRequest = new RegisterPlayFabUserRequest
         {
-            Email = "validator@studio.example",
-            Password = "VALIDATOR_PASSWORD",
+            Email = Config.VALIDATOR_EMAIL,
+            Password = Config.VALIDATOR_PASSWORD,
             RequireBothUsernameAndEmail = false,
             DisplayName = "sl_invitecode_validator",
             Username = "invitecodevalidator"

@@ -31,6 +31,7 @@ public class NewsItemDisplay : MonoBehaviour {
         }
 
         Helper.Log(imageUrl);
+        imageKey = imageUrl;
         // A cache miss leaves the texture null, which starts the download.
         image.mainTexture = ResourceManager.GetCachedTexture(imageKey);
         if (image.mainTexture == null)
@@ -38,11 +39,16 @@ public class NewsItemDisplay : MonoBehaviour {
             WWW imageRequest = new WWW(imageUrl);
             yield return imageRequest;
             Helper.Log((object)imageRequest.bytesDownloaded);
+            // A failed download leaves the texture empty and caches nothing.
+            if (string.IsNullOrEmpty(imageRequest.error))
+            {
                 // This starting size is replaced by the downloaded image's size.
                 Texture2D tempPic = new Texture2D(250, 250);
                 imageRequest.LoadImageIntoTexture(tempPic);
                 image.mainTexture = tempPic;
                 ResourceManager.CacheTexture(imageKey, tempPic);
+            }
+            imageRequest.Dispose();
         }
     }
 }

@@ -104,6 +104,7 @@ public class NewsManager : MonoBehaviour {
 		// Newest first, so the first item is the one whose release date gets saved as the new
 		// boundary.
 		newsItemList = newsItemList.OrderByDescending( ni => ni.Timestamp );
+		NGUITools.DestroyChildren( itemTable.transform );
 		int count = 0;
 		foreach( TitleNewsItem newsItem in newsItemList ) {
 			JsonObject jsonResult = (JsonObject)PlayFab.Json.JsonWrapper.DeserializeObject(newsItem.Body);
@@ -115,8 +116,7 @@ public class NewsManager : MonoBehaviour {
 				Helper.SetPreference( GameManager.PREFKEY_NEWS_LAST_RELEASED, lastReleaseDate );
 				print( "Saving this date to prefs: " + lastReleaseDate);
 			}
-			// Rows are added without clearing earlier ones, so showing a list twice adds its items
-			// again.
+			// Earlier rows were cleared above, so showing a list twice lists its items once.
 			GameObject newsItemObj = NGUITools.AddChild( itemTable.gameObject, newsItemPrefab );
 			NewsItemDisplay display = newsItemObj.GetComponent<NewsItemDisplay>();
 			display.Initialize( newsItem, jsonResult );

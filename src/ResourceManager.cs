@@ -28,6 +28,8 @@ public class ResourceManager : MonoBehaviour {
   private Loading loading;
 
   private string nextLevel;
+  private string latestDate;
+  private bool downloadFailed;
 
 	void Awake () {
     RESOURCE_ROOT = Application.persistentDataPath;
@@ -77,9 +79,10 @@ public class ResourceManager : MonoBehaviour {
       List<object> cards = new List<object>();
       if( (bool)jsonResult["anyNewCards"] ) {
         string dt = (string)jsonResult["latestDate"]; 
-        // The newest date is saved before the files arrive, so a download that fails is not asked
+        // The newest date is saved only once every file has arrived, so a failed download is asked
         // for again next time.
-        Helper.SetPreference( GameManager.PREFKEY_LAST_DOWNLOADED, dt );
+        latestDate = dt;
+        downloadFailed = false;
         cards = (List<object>)jsonResult["cardKeys"];
       }
       StartCoroutine(DownloadAndStoreFiles(cards));
@@ -115,22 +118,30 @@ public class ResourceManager : MonoBehaviour {
       loading.loadingBarPercent = (int)(100 * (current / total));
     }
 
+    if (!downloadFailed) {
+      Helper.SetPreference( GameManager.PREFKEY_LAST_DOWNLOADED, latestDate );
+    }
     StartCoroutine(LoadLevel());
 	}
 
   IEnumerator FetchImageURLAndDownload( string imageName, string directory ) {
     var urlRequest = new GetContentDownloadUrlRequest{ Key = "Cards/" + imageName };
     string url = null;
+    bool failed = false;
     PlayFabClientAPI.GetContentDownloadUrl(urlRequest, response => {
       url = response.URL;
     }, err => {
+      failed = true;
+      downloadFailed = true;
       Helper.ShowPlayFabError( err, mainRoot, msgWindowPrefab );
     });
 
-    // Polls until the URL arrives; if the request fails the URL stays null and this coroutine
-    // never ends.
-    while( url == null ) {
+    // Polls until the URL arrives; a failed request skips this file and the others carry on.
+    while( url == null && !failed ) {
       yield return null;
+    }
+    if (failed) {
+      yield break;
     }
 
     yield return StartCoroutine(DownloadAndStore(url, directory + "/" + imageName));
@@ -160,6 +171,7 @@ public class ResourceManager : MonoBehaviour {
     // A failed download is logged and skipped, and the other files carry on.
     if (!string.IsNullOrEmpty(www.error)) {
       Debug.LogError (www.error);
+      downloadFailed = true;
       yield break;
     }
 

@@ -50,8 +50,8 @@ public class Signup : MonoBehaviour
             // Login to validator account
             var validatorLogin = new LoginWithEmailAddressRequest
             {
-                Email = "validator@studio.example",
-                Password = "VALIDATOR_PASSWORD"
+                Email = Config.VALIDATOR_EMAIL,
+                Password = Config.VALIDATOR_PASSWORD
             };
 
             PlayFabClientAPI.LoginWithEmailAddress(validatorLogin, ValidateInviteCode, DisplayErrorMessage);
@@ -144,6 +144,12 @@ public class Signup : MonoBehaviour
         PlayFabClientAPI.ExecuteCloudScript(request, (result) =>
         {
             var jsonResult = (PlayFab.Json.JsonObject)result.FunctionResult;
+            if (jsonResult == null)
+            {
+                loader.StopLoading();
+                Debug.LogError(PlayFab.Json.JsonWrapper.SerializeObject(result));
+                return;
+            }
             if ((bool)jsonResult["succeeded"])
             {
                 Helper.Log("Invite code validated");

@@ -189,6 +189,23 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
+	public void AnAccountWithNoEmailSignsInWithoutTheLastPlayersPoints()
+	{
+		PlayFabAccount ann = Account();
+		ann.Statistics["points"] = 50;
+		Launch(ann);
+		Assert.Equal(50, GameManager.PLAYFAB_USER_POINTS);
+		PlayFabAccount bob = Account("bob@example.com", "Bob");
+		string ticket = PlayFabBackend.LoginWithEmailAddress(new LoginWithEmailAddressRequest { Email = bob.Email, Password = "secret123" }).SessionTicket;
+		bob.Email = null;
+
+		Launch(bob, ticket);
+
+		Assert.Equal("Bob", GameManager.SCREENNAME);
+		Assert.Equal(0, GameManager.PLAYFAB_USER_POINTS);
+	}
+
+	[Fact]
 	public void APlayerLogsOutBackToTheStart()
 	{
 		PlayFabAccount account = Launch(Account());
@@ -218,5 +235,19 @@ public class AccountTests : GameTest
 		Find<ResourceManager>().UpdateAndLoadNextLevel("AppStart");
 		Until(() => EngineHost.ActiveScene == "AppStart");
 		Assert.False(File.Exists(Path.Combine(cards, "storm_hawk.png")));
+	}
+
+	[Fact]
+	public void ACardImageThatFailsToDownloadIsAskedForAgainNextTime()
+	{
+		((PlayFab.Json.JsonArray)PlayFabBackend.Title["newCards"]).Add(new PlayFab.Json.JsonObject { { "key", "mist_wraith" }, { "date", "2026-12-01T00:00:00.0000000Z" } });
+		Launch(Account());
+		string cards = Path.Combine(Application.persistentDataPath, "Cards");
+		Assert.Equal("", PlayerPrefs.GetString(GameManager.PREFKEY_LAST_DOWNLOADED));
+
+		File.Delete(Path.Combine(cards, "storm_hawk.png"));
+		Find<ResourceManager>().UpdateAndLoadNextLevel("AppStart");
+		Until(() => EngineHost.ActiveScene == "AppStart");
+		Assert.True(File.Exists(Path.Combine(cards, "storm_hawk.png")));
 	}
 }

@@ -41,6 +41,21 @@ public class CommunityTests : GameTest
 	}
 
 	[Fact]
+	public void AFailedTournamentRequestShowsTheErrorAndStopsTheLoader()
+	{
+		Points("Ann", 1);
+		Application.LoadLevel("Leaderboard");
+		EngineHost.RunFrames(3);
+		PlayFabBackend.SessionTicket = null;
+
+		Find<LeaderboardBrowser>().ShowTournament();
+		EngineHost.RunFrames(3);
+
+		Assert.Single(Messages());
+		Assert.Null(Find<Loading>());
+	}
+
+	[Fact]
 	public void RowsAreOrderedByRankWhateverTheirOrderOfArrival()
 	{
 		Points("Ann", 1);
@@ -73,10 +88,12 @@ public class CommunityTests : GameTest
 		Assert.StartsWith("2026-12-01", PlayerPrefs.GetString(GameManager.PREFKEY_NEWS_LAST_RELEASED));
 		Assert.Equal(1, PlayerPrefs.GetInt(GameManager.PREFKEY_NEWS_SHOWN));
 
-		NGUITools.DestroyChildren(news.itemTable.transform);
 		news.FetchAllNews();
 		EngineHost.RunFrames(3);
 
+		Assert.Equal(new[] { "Winter Cup", "New cards", "Welcome" }, titles());
+		news.FetchAllNews();
+		EngineHost.RunFrame();
 		Assert.Equal(new[] { "Winter Cup", "New cards", "Welcome" }, titles());
 	}
 

@@ -219,7 +219,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Reads file:// URLs at once; every other address answers with an error, as with no network.</summary>
-	public class WWW
+	public class WWW : System.IDisposable
 	{
 		public readonly string url;
 		public bool isDone = true;
@@ -239,6 +239,7 @@ namespace UnityEngine
 		public int bytesDownloaded { get { return bytes.Length; } }
 		public Texture2D texture { get { return error == null ? new Texture2D(2, 2) { name = url } : null; } }
 		public void LoadImageIntoTexture(Texture2D tex) { }
+		public void Dispose() { }
 	}
 
 	public static class JsonUtility
