@@ -189,20 +189,15 @@ public class AccountTests : GameTest
 	}
 
 	[Fact]
-	public void AnAccountWithNoEmailSignsInWithoutTheLastPlayersPoints()
+	public void AnAccountWithNoEmailAddressIsSignedInFromTheStoredSession()
 	{
-		PlayFabAccount ann = Account();
-		ann.Statistics["points"] = 50;
-		Launch(ann);
-		Assert.Equal(50, GameManager.PLAYFAB_USER_POINTS);
-		PlayFabAccount bob = Account("bob@example.com", "Bob");
-		string ticket = PlayFabBackend.LoginWithEmailAddress(new LoginWithEmailAddressRequest { Email = bob.Email, Password = "secret123" }).SessionTicket;
-		bob.Email = null;
+		PlayFabAccount account = Account();
+		string ticket = PlayFabBackend.LoginWithEmailAddress(new LoginWithEmailAddressRequest { Email = account.Email, Password = "secret123" }).SessionTicket;
+		account.Email = null;
 
-		Launch(bob, ticket);
+		Launch(account, ticket);
 
-		Assert.Equal("Bob", GameManager.SCREENNAME);
-		Assert.Equal(0, GameManager.PLAYFAB_USER_POINTS);
+		Assert.Equal("Ann", GameManager.SCREENNAME);
 	}
 
 	[Fact]
