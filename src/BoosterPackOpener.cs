@@ -96,6 +96,11 @@ public class BoosterPackOpener : MonoBehaviour
     public void AddBoosterPackCount(int amount)
     {
 		UpdatePackCount(amount);
+		// The added packs are not in the list read at start, so the packs are read again.
+		PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), response => {
+			boosterPacks = response.Inventory.Where(item => item.ItemClass == "BoosterPack" || item.ItemClass == "RewardBoosterPack").ToList();
+			boosterPackIndex = 0;
+		}, err => Helper.ShowPlayFabError(err, mainRoot, msgWindowPrefab));
     }
 
     void UpdatePackCount(int newCount) 
@@ -198,7 +203,8 @@ public class BoosterPackOpener : MonoBehaviour
         //update booster pack count while not adding anything new to the collection
         UpdatePackCount(-1);
 
-        boosterPacks[boosterPackIndex].RemainingUses--;
+        // A pack with no RemainingUses counts as one use, as at start.
+        boosterPacks[boosterPackIndex].RemainingUses = (boosterPacks[boosterPackIndex].RemainingUses ?? 1) - 1;
         if (boosterPacks[boosterPackIndex].RemainingUses == 0)
         {
             boosterPackIndex++;

@@ -117,9 +117,9 @@ public class CardListItem : MonoBehaviour {
 
 	public void OnDoubleClick()
 	{
-        // Marks the pending single click so it does not remove the card. A double click without
-        // any pending click leaves the flag set, and the next click then removes nothing.
-        doubleClicked = true;
+        // Marks the pending single click so it does not remove the card; without a pending click
+        // there is nothing to cancel and the flag stays clear.
+        doubleClicked = alreadyClicked;
 
         // Instantiate card detail page
         GameObject cardDetail;

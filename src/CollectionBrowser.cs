@@ -134,9 +134,11 @@ public class CollectionBrowser : MonoBehaviour
 		fullCollection = new List<BrowsedCard>();
 
 		var decksReq = new GetUserDataRequest{Keys = new List<string>{"decks"}};
-		// This request is not awaited; LoadCardCollection starts straight away, so cardsInDeck can
-		// still be empty when owned counts are reduced by deck usage.
+		// LoadCardCollection starts only once this request has answered, so cardsInDeck is filled
+		// before owned counts are reduced by deck usage.
+		var doneGettingDecks = false;
 		PlayFabClientAPI.GetUserReadOnlyData(decksReq, response => {
+				doneGettingDecks = true;
 				// A player with no saved decks has no "decks" key; the screen continues with an
 				// empty deck list.
 				if(!response.Data.ContainsKey("decks")) return;
@@ -170,10 +172,16 @@ public class CollectionBrowser : MonoBehaviour
 				}
 			},
 			err => {
+				doneGettingDecks = true;
 				loader.StopLoading();
 				failed = true;
 				Helper.ShowPlayFabError(err, mainRoot, msgWindowPrefab);
 			});
+
+		while(!doneGettingDecks)
+		{
+			yield return null;
+		}
 
 		yield return StartCoroutine(LoadCardCollection());
 
@@ -214,6 +222,7 @@ public class CollectionBrowser : MonoBehaviour
 		PlayFabClientAPI.ExecuteCloudScript(cardsReq, response => {
 			if(response.FunctionResult == null){
 				Debug.LogError(Json.JsonWrapper.SerializeObject(response));
+				failed = true;
 			}
 
 			inventoryCards = (List<object>)response.FunctionResult;
@@ -224,8 +233,8 @@ public class CollectionBrowser : MonoBehaviour
 			loader.StopLoading();
 		});
 
-		// Polls until the cloud script returns or fails; a null FunctionResult only logs and
-		// leaves inventoryCards null, so the wait keeps going.
+		// Polls until the cloud script returns or fails; a null FunctionResult is logged and counts
+		// as a failure.
 		while(!failed && inventoryCards == null){
 			yield return null;
 		}

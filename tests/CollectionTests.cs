@@ -213,4 +213,20 @@ public class CollectionTests : GameTest
 
 		Assert.Contains("You have no more copies of Fire Imp.", Messages());
 	}
+
+	[Fact]
+	public void ANullCardListEndsTheLoading()
+	{
+		OwnCards("fire_imp");
+		var getOwnedCards = PlayFabBackend.CloudScripts["getOwnedCards"];
+		PlayFabBackend.CloudScripts["getOwnedCards"] = (a, args, raw) => null;
+		try {
+			Application.LoadLevel("DeckBuilder");
+			EngineHost.RunFrames(3);
+			Until(() => Find<Loading>() == null);
+			Assert.Empty(Scenes.Page());
+		} finally {
+			PlayFabBackend.CloudScripts["getOwnedCards"] = getOwnedCards;
+		}
+	}
 }

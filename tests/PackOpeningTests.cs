@@ -41,10 +41,18 @@ public class PackOpeningTests : GameTest
 		Assert.Equal(revealed.Length, Scenes.Page().Count);
 	}
 
-	[Fact]
-	public void ThePackButtonFollowsThePacksLeft()
+	[Theory]
+	[InlineData("held at start")]
+	[InlineData("added after start")]
+	[InlineData("held at start, with no count of uses")]
+	public void ThePackButtonFollowsThePacksLeft(string secondPack)
 	{
-		OpenCollection("booster_pack", "booster_pack");
+		if (secondPack.EndsWith("no count of uses")) PlayFabBackend.CatalogItem("booster_pack").UsageCount = null;
+		OpenCollection(secondPack == "added after start" ? new[] { "booster_pack" } : new[] { "booster_pack", "booster_pack" });
+		if (secondPack == "added after start") {
+			PlayFabBackend.Grant(account, "booster_pack");
+			opener.AddBoosterPackCount(1);
+		}
 		Assert.Equal("2 new packs!", opener.packCountLabel.text);
 
 		opener.OnOpenPacks();
@@ -60,6 +68,7 @@ public class PackOpeningTests : GameTest
 		Assert.Equal(6, account.Inventory.Count(i => i.ItemClass == "Card"));
 		Assert.False(opener.openButton.activeSelf);
 		Assert.False(opener.ButtonVisible);
+		Assert.Null(Find<Loading>());
 	}
 
 	[Fact]
