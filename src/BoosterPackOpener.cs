@@ -159,6 +159,12 @@ public class BoosterPackOpener : MonoBehaviour
         PlayFabClientAPI.ExecuteCloudScript(openPacksReq, (response) =>
 		{
             JsonObject jsonResult = (JsonObject)response.FunctionResult;
+            if (jsonResult == null) {
+                Debug.LogError(PlayFab.Json.JsonWrapper.SerializeObject(response));
+                loader.StopLoading();
+                failed = true;
+                return;
+            }
 
 			if (!(bool)jsonResult["succeeded"]) {
                 loader.StopLoading();
