@@ -12,6 +12,7 @@ public class AISelection : MonoBehaviour {
    PlayerDisplay prevSelectedPlayer;
    void OnEnable () {
       mainRoot = GameObject.Find ("Main");
+      NGUITools.DestroyChildren (playerGrid.transform);
       players = GameManager.GetOpponents ();
       GameManager.LAST_OPPONENT_LEVEL = Helper.GetLastOpponentLevel ();
       Helper.Log("last level: "+GameManager.LAST_OPPONENT_LEVEL+" of "+players.Count);
@@ -40,15 +41,14 @@ public class AISelection : MonoBehaviour {
      players = GameManager.GetOpponents ();
      GameManager.LAST_OPPONENT_LEVEL = Helper.GetLastOpponentLevel ();
      Helper.Log("last level: "+GameManager.LAST_OPPONENT_LEVEL+" of "+players.Count);
+		GameManager.ALL_OPPONENTS_DEFEATED = true;
 		foreach (PlayerDef pDef in players) {
 			// The next opponent is the one whose level is exactly one above the last defeated.
 			if (GameManager.LAST_OPPONENT_LEVEL + 1 == pDef.Level) {
 				GameManager.OPPONENT = pDef;
 			}
-			if (GameManager.LAST_OPPONENT_LEVEL + 1 < pDef.Level) {
+			if (GameManager.LAST_OPPONENT_LEVEL < pDef.Level) {
 				GameManager.ALL_OPPONENTS_DEFEATED = false;
-			} else {
-				GameManager.ALL_OPPONENTS_DEFEATED = true;
 			}
 		}
 		// Once everything is beaten, a random opponent replaces that choice.

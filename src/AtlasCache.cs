@@ -40,6 +40,8 @@ public class AtlasCache : MonoBehaviour
         {
             foreach (var otherAtlas in others)
             {
+                UnityEngine.Object.Destroy(otherAtlas.texture);
+                UnityEngine.Object.Destroy(otherAtlas.spriteMaterial);
                 UnityEngine.Object.Destroy(otherAtlas);
             }
 
@@ -125,6 +127,8 @@ public class AtlasCache : MonoBehaviour
 
     public void ClearCurrentAtlas()
     {
+        Destroy(Current.texture);
+        Destroy(Current.spriteMaterial);
         Current.spriteMaterial = null;
         Current.spriteList = null;
     }

@@ -48,7 +48,7 @@ public class AudioUtils : MonoBehaviour
             {
                 i += step * Time.deltaTime;
                 fadeIn.volume = Mathf.Lerp(start, end, i);
-                fadeOut.volume = Mathf.Lerp(1f - start, 1f - end, i);
+                fadeOut.volume = Mathf.Lerp(end, start, i);
                 yield return new WaitForSeconds(step * Time.deltaTime);
             }
 

@@ -403,8 +403,7 @@ public class Helper {
       def.abilities = new List<Ability>( array.Count );
       Ability a = null;
       foreach( JsonObject v in array ) {
-        // Names not listed here leave the ability from the entry before in place, or null on the
-        // first entry.
+        // Names not listed here are skipped.
         switch( (string)v["___i"] ) {
           case "Immediacy":
             a = new ShrinkHealth();
@@ -448,6 +447,8 @@ public class Helper {
           case "Discard":
             a = new Discard();
             break;
+          default:
+            continue;
         }
 
         if( v.ContainsKey( "name" ) ) {
@@ -531,10 +532,10 @@ public class Helper {
   }
 
 	public static void Shuffle<T>( List<T> objectList ) {
-		// Swaps each slot with a random index from the whole list; Range with int bounds leaves
-		// out the upper value.
+		// Swaps each slot with a random index from itself to the end of the list; Range with int
+		// bounds leaves out the upper value.
 		for( int i = 0 ; i < objectList.Count ; i++ ) {
-			int r = UnityEngine.Random.Range( 0, objectList.Count );
+			int r = UnityEngine.Random.Range( i, objectList.Count );
 			if( r == i ) continue;
 
 			T tempA = objectList[ i ];

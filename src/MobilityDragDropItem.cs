@@ -85,6 +85,7 @@ public class MobilityDragDropItem : UIDragDropItem
         }
 
         mDragging = false;
+        playingCard.GetComponent<MobilityDragDropItem>().mDragging = false;
         NGUITools.Destroy(gameObject);
     }
 

@@ -6,6 +6,6 @@ public class PlayerData : MonoBehaviour {
 	public GameObject labelObject;
 
 	public void SetName(string name) {
-		labelObject.GetComponent<UILabel>().name = name;
+		labelObject.GetComponent<UILabel>().text = name;
 	}
 }

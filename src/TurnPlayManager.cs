@@ -182,7 +182,7 @@ public class TurnPlayManager : PlayManager {
 			yield return StartCoroutine( DoTickResolution());
 		}
 		else{
-			
+			endTurnButton.enabled = false;
 			yield return StartCoroutine( battleChannel.UpdateCards() );
 		}
 		isFirstTurn = false;

@@ -100,6 +100,10 @@ public class AbilityTests : MatchTest
 	{
 		Water();
 		ChannelCard rider = Place(me, Lane(0), "wind_rider");
+		rider.gameObject.SendMessage("OnDragStart");
+		UICamera.hoveredObject = null;
+		UICamera.currentTouch.dragged.SendMessage("OnDragEnd"); // dropped back where it was
+		Frames(1f);
 
 		rider.gameObject.SendMessage("OnDragStart");
 		UICamera.hoveredObject = Lane(2).transform.Find("Player-1").gameObject;

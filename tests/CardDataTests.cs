@@ -47,6 +47,21 @@ public class CardDataTests : GameTest
 	}
 
 	[Theory]
+	[InlineData("Unknown", "WipeOut")]
+	[InlineData("WipeOut", "Unknown")]
+	public void AnAbilityNameNotKnownIsSkipped(string first, string second)
+	{
+		string abilities = JsonWrapper.SerializeObject(new JsonObject { { "___contents", new JsonArray { new JsonObject { { "___i", first }, { "name", first } }, new JsonObject { { "___i", second }, { "name", second } } } } });
+		JsonObject data = Data("{\"contentType\":0,\"baseName\":\"X\",\"subTitle\":\"\",\"cardType\":2,\"cost\":1,\"attack\":1,\"health\":1,\"imageName\":\"x\",\"rarity\":0}");
+		data["abilities"] = abilities;
+
+		Ability ability = Helper.DeserializeCard("x", null, data).standardCard.abilities.Single();
+
+		Assert.IsType<WipeOut>(ability);
+		Assert.Equal("WipeOut", ability.name);
+	}
+
+	[Theory]
 	[InlineData("Immediacy", typeof(ShrinkHealth))]
 	[InlineData("ChannelBoost", typeof(ChannelBoost))]
 	[InlineData("ChannelBust", typeof(ChannelBust))]

@@ -229,4 +229,20 @@ public class CollectionTests : GameTest
 			PlayFabBackend.CloudScripts["getOwnedCards"] = getOwnedCards;
 		}
 	}
+
+	[Fact]
+	public void ANewAtlasReleasesThePreviousTextureAndMaterial()
+	{
+		AtlasCache cache = new GameObject("Atlas Cache").AddComponent<AtlasCache>();
+		EngineHost.RunFrame();
+		cache.GenerateAtlas(new[] { "fire_imp" });
+		Material material = cache.Current.spriteMaterial;
+		Texture texture = cache.Current.texture;
+
+		cache.GenerateAtlas(new[] { "water_sprite" });
+		EngineHost.RunFrame();
+
+		Assert.True(material == null);
+		Assert.True(texture == null);
+	}
 }

@@ -183,6 +183,20 @@ public class RealtimeMatchTests : MatchTest
 	}
 
 	[Fact]
+	public void ACrossFadeLeavesTheOutgoingTrackSilent()
+	{
+		AudioSource incoming = new GameObject("Incoming").AddComponent<AudioSource>();
+		AudioSource outgoing = new GameObject("Outgoing").AddComponent<AudioSource>();
+		outgoing.volume = 0.3f;
+
+		Coroutiner.StartCoroutine(AudioUtils.CrossFade(incoming, outgoing, 1f));
+		Frames(2f);
+
+		Assert.Equal(0f, outgoing.volume);
+		Assert.Equal(0.3f, incoming.volume);
+	}
+
+	[Fact]
 	public void TheAdvancedDetailsToggleShowsAndHidesTheNumbers()
 	{
 		StartMatch();

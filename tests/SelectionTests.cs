@@ -92,6 +92,21 @@ public class SelectionTests : GameTest
 	}
 
 	[Fact]
+	public void TheOpponentListIsBuiltAfreshEachTimeItShows()
+	{
+		SignedIn();
+		OpenPlaySelection();
+		AISelection selection = Find<AISelection>();
+
+		selection.gameObject.SetActive(false);
+		Helper.SetPreference(GameManager.PREFKEY_LAST_WINNING_LEVEL, 3);
+		selection.gameObject.SetActive(true);
+		EngineHost.RunFrame();
+
+		Assert.Equal(new[] { false, false, false }, Object.FindObjectsOfType<PlayerDisplay>().OrderBy(p => p.playerDef.Level).Select(p => p.locked));
+	}
+
+	[Fact]
 	public void ALockedOpponentShowsWhyAndIsNotChosen()
 	{
 		SignedIn();
@@ -107,6 +122,7 @@ public class SelectionTests : GameTest
 
 	[Theory]
 	[InlineData(1, "Marina")]
+	[InlineData(2, "Tempestus")]
 	public void SetAIOpponentPicksTheNextLevel(int lastWon, string next)
 	{
 		SignedIn();
@@ -174,5 +190,17 @@ public class SelectionTests : GameTest
 		Assert.Equal("+" + reward + " Silver Coins", Find<QuestRewardDisplay>().rewardLabel.text);
 		Assert.Equal(silver + reward, account.Currency["SL"]);
 		Assert.Equal(100 + reward, GameManager.USERWALLET["SL"]);
+	}
+
+	[Fact]
+	public void PlayerDataShowsTheNameOnItsLabel()
+	{
+		PlayerData data = new GameObject("Player").AddComponent<PlayerData>();
+		data.labelObject = new GameObject("Name");
+		data.labelObject.AddComponent<UILabel>();
+
+		data.SetName("Ann");
+
+		Assert.Equal("Ann", data.labelObject.GetComponent<UILabel>().text);
 	}
 }

@@ -62,6 +62,21 @@ public class TurnMatchTests : MatchTest
 	}
 
 	[Fact]
+	public void ASecondPressWhileTheFirstTurnEndsIsNotTaken()
+	{
+		StartTurns();
+		EngineHost.RunFrame();
+		Assert.True(MyTurn);
+
+		turns.EndTurn();
+		if (turns.endTurnButton.enabled) turns.EndTurn();
+		EngineHost.RunFrames(3);
+
+		Assert.Equal(ai, GameManager.CURRENT_PLAYER);
+		Assert.Equal(10 + 15, ai.GetWealth());
+	}
+
+	[Fact]
 	public void AShieldSoaksAnAttackUntilItIsSpent()
 	{
 		StartTurns();
