@@ -176,19 +176,6 @@ public class CollectionTests : GameTest
 	}
 
 	[Fact]
-	public void AUniqueComboCardIsRefusedTwice()
-	{
-		OwnCards("trinity", "trinity");
-		OpenCollection();
-		browser.SwitchToDeckBuilder();
-		Scenes.Click(Scenes.Browsed("trinity").gameObject);
-
-		Scenes.Click(Scenes.Browsed("trinity").gameObject);
-
-		Assert.Contains("Trinity - Combo can be in a deck only once.", Messages());
-	}
-
-	[Fact]
 	public void ACardOverItsCategoryCountIsRefused()
 	{
 		OwnCards("fire_imp", "fire_imp", "fire_imp", "fire_drake", "fire_drake", "fire_drake", "ash_walker", "ash_walker", "ash_walker");
@@ -201,17 +188,19 @@ public class CollectionTests : GameTest
 		Assert.Equal("1", Count(Scenes.Browsed("ash_walker")));
 	}
 
-	[Fact]
-	public void NoMoreCopiesThanOwnedJoinTheDeck()
+	[Theory]
+	[InlineData("trinity", 2, "Trinity - Combo can be in a deck only once.")]
+	[InlineData("fire_imp", 1, "You have no more copies of Fire Imp.")]
+	public void ASecondCopyIsRefusedWhenItMayNotJoin(string id, int owned, string message)
 	{
-		OwnCards("fire_imp");
+		OwnCards(Enumerable.Repeat(id, owned).ToArray());
 		OpenCollection();
 		browser.SwitchToDeckBuilder();
-		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		Scenes.Click(Scenes.Browsed(id).gameObject);
 
-		Scenes.Click(Scenes.Browsed("fire_imp").gameObject);
+		Scenes.Click(Scenes.Browsed(id).gameObject);
 
-		Assert.Contains("You have no more copies of Fire Imp.", Messages());
+		Assert.Contains(message, Messages());
 	}
 
 	[Fact]
