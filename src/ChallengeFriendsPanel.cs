@@ -105,7 +105,7 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 
 
 
-	public void IntitalizeFriendsData(Dictionary<string,string> facebookFriendsList){
+	public void InitializeFriendsData(Dictionary<string,string> facebookFriendsList){
 		Helper.Log("Initialize friends data....");
 		// An empty friend list makes no request and leaves the login button as it is.
 		if(facebookFriendsList.Count!=0){

@@ -288,7 +288,7 @@ public class CollectionBrowser : MonoBehaviour
 		 * Add all PlayerCards that are rendered to a list so that we can have them rendered at the end.
 		 */
 
-		GenerateAtlasesAndInstanciateCards(allCards);
+		GenerateAtlasesAndInstantiateCards(allCards);
 	}
 
     private void ClaimStarterBundles()
@@ -311,7 +311,7 @@ public class CollectionBrowser : MonoBehaviour
 	/// Works in batches of 100, building one atlas per batch before rendering that batch's cards.
 	/// The first flag is true only for the first batch.
 	/// </summary>
-	void GenerateAtlasesAndInstanciateCards(IEnumerable<Helper.StrategyOrStrandardCard> allCards)
+	void GenerateAtlasesAndInstantiateCards(IEnumerable<Helper.StrategyOrStrandardCard> allCards)
 	{
 		var atlasCache = GameObject.Find("Atlas Cache").GetComponent<AtlasCache>();
 

@@ -28,34 +28,34 @@ public class DeckDefinition
     /// <summary>
     /// JUST temporary.
     /// </summary>
-    /// <param name="iD">I d.</param>
+    /// <param name="id">Id.</param>
     /// <param name="name">Name.</param>
     /// <param name="desc">Desc.</param>
     /// <param name="iconName">Icon name.</param>
     /// <param name="jsonfile">Jsonfile.</param>
-    public DeckDefinition(int iD, string name, string desc, string iconName, string jsonfile)
+    public DeckDefinition(int id, string name, string desc, string iconName, string jsonfile)
     {
-        this.ID = iD;
+        this.ID = id;
         // Numeric IDs are also stored as text so sID is set on every constructor.
-        this.sID = iD.ToString();
+        this.sID = id.ToString();
         this.Name = name;
         this.Desc = desc;
         this.IconName = iconName;
         this.DeckFile = jsonfile;
     }
 
-    public DeckDefinition(string iD, string name, JsonArray cards, string iconName)
+    public DeckDefinition(string id, string name, JsonArray cards, string iconName)
     {
-        this.sID = iD;
+        this.sID = id;
         this.Name = name;
         this.Cards = cards;
         this.IconName = iconName;
     }
 
     //Do not inline
-    public DeckDefinition(string iD, string name, string desc, string iconName, string jsonfile)
+    public DeckDefinition(string id, string name, string desc, string iconName, string jsonfile)
     {
-        this.sID = iD;
+        this.sID = id;
         this.Name = name;
         this.Desc = desc;
         this.IconName = iconName;

@@ -232,7 +232,7 @@ public class FBController : MonoBehaviour {
 			friendsPanel.gameObject.SetActive(true);
 			deckSelector.SetActive(false);
 			if(FB.IsLoggedIn){
-				friendsPanel.IntitalizeFriendsData(facebookFriendsList);
+				friendsPanel.InitializeFriendsData(facebookFriendsList);
 			}
 			friendsPanel.SwitchToFriendsPanel();
 		}

@@ -17,11 +17,11 @@ public class ItemSelector : MonoBehaviour {
 		
 		foreach(PurchasableCatalogItem catalogItem in storeItems) {
 			newItem = NGUITools.AddChild(itemGrid.gameObject, itemDisplayPrefab);
-			ItemDisplay itemDisploay = newItem.GetComponent<ItemDisplay>();
-			itemDisploay.storeItem = catalogItem;
+			ItemDisplay itemDisplay = newItem.GetComponent<ItemDisplay>();
+			itemDisplay.storeItem = catalogItem;
 			// The item id becomes the object name, so click handlers can identify the item from
 			// the clicked object.
-			newItem.name = itemDisploay.storeItem.ItemId();
+			newItem.name = itemDisplay.storeItem.ItemId();
 
 			// register the listener to get the touch/click events
 			UIEventListener.Get(newItem).onClick += OnItemSelection;

@@ -185,7 +185,7 @@ public class ParticleEffects : MonoBehaviour {
 	/// It always starts from scale one, and removing the tweener afterwards leaves the card at
 	/// endScale.
 	/// </summary>
-	public static IEnumerator ZoomeIn(GameObject card, float scale, float scaleDuration){
+	public static IEnumerator ZoomIn(GameObject card, float scale, float scaleDuration){
 		yield return null;
 		
 		Vector3 startScale = Vector3.one;

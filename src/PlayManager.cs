@@ -153,7 +153,7 @@ public class PlayManager : MonoBehaviour {
 
 		yield return StartCoroutine(AudioUtils.Fade( battleSound,FadeType.Out, 2f ));
 		bTransition.SetActive(true);
-		yield return StartCoroutine ( ParticleEffects.ZoomeIn( bTransition, 1.5f, 0.7f ) );
+		yield return StartCoroutine ( ParticleEffects.ZoomIn( bTransition, 1.5f, 0.7f ) );
 		bTransition.SetActive (false);
 		
 		applyIndicatorOverlay (2);
@@ -206,7 +206,7 @@ public class PlayManager : MonoBehaviour {
 			applyIndicatorOverlay (0);
 			AudioUtils.Play( battleSound );
 			dTransition.SetActive(true);
-			yield return StartCoroutine(ParticleEffects.ZoomeIn(dTransition,1.5f,0.7f ));
+			yield return StartCoroutine(ParticleEffects.ZoomIn(dTransition,1.5f,0.7f ));
 			dTransition.SetActive(false);
 			Helper.Log( "unfreeze game");
 			PlayEvents.OnRestartPlay();

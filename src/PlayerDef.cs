@@ -9,8 +9,8 @@ public class PlayerDef {
    public int Level;
    public float RewardMultiplier;
 
-   public PlayerDef (string iD, string name, int level, float rewardMultiplier, string profilePicURL, DeckDefinition deckDef) {
-      ID = iD;
+   public PlayerDef (string id, string name, int level, float rewardMultiplier, string profilePicURL, DeckDefinition deckDef) {
+      ID = id;
       Name = name;
       ProfilePicURL = profilePicURL;
       Level = level;

@@ -185,11 +185,11 @@ public class ResourceManager : MonoBehaviour {
   public static Texture2D LoadCardTexture( string textureName ) {
     Texture2D texture = null;
 
-    bool isHardcodedImge = false;
+    bool isHardcodedImage = false;
     string cardFile = RESOURCE_ROOT + "/" + textureName + ".png";
     // A downloaded file in persistent storage is used first; otherwise the texture comes from the
     // bundled Resources.
-    if (isHardcodedImge || File.Exists (cardFile)) {
+    if (isHardcodedImage || File.Exists (cardFile)) {
 
 			string storageFile = "file://";
       
