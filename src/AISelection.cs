@@ -53,8 +53,8 @@ public class AISelection : MonoBehaviour {
 		}
 		// Once everything is beaten, a random opponent replaces that choice.
 		if (GameManager.ALL_OPPONENTS_DEFEATED) {
-			int opponent = Random.Range (0, players.Count);
-			GameManager.OPPONENT = players[opponent];
+			int opponentIndex = Random.Range (0, players.Count);
+			GameManager.OPPONENT = players[opponentIndex];
 		}
 		LoadNextLevel = true;
   }

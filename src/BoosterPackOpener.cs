@@ -103,9 +103,9 @@ public class BoosterPackOpener : MonoBehaviour
 		}, err => Helper.ShowPlayFabError(err, mainRoot, msgWindowPrefab));
     }
 
-    void UpdatePackCount(int newCount) 
+    void UpdatePackCount(int amount) 
     {
-		totalBoosterPackCount += newCount;
+		totalBoosterPackCount += amount;
         
 		// Hides the open button exactly when the total reaches zero. The total is a running sum of
 		// inventory uses, added amounts and the -1 for each open.

@@ -121,9 +121,9 @@ public class CardBase : MonoBehaviour
     protected virtual void OnDoubleClick()
     {
         // Each call adds a new detail object; repeated calls create repeated views.
-        GameObject obj = NGUITools.AddChild(gameRoot, cardDetailPrefab);
-        obj.name = "Card-" + cardDefinition.GetID() + "-Detail";
-        var detail = obj.GetComponent<CardBase>();
+        GameObject detailObj = NGUITools.AddChild(gameRoot, cardDetailPrefab);
+        detailObj.name = "Card-" + cardDefinition.GetID() + "-Detail";
+        var detail = detailObj.GetComponent<CardBase>();
         detail.Initialize(cardDefinition);
         if(GameManager.PLAY_MODE == GameMode.TUTORIAL)
         {

@@ -111,17 +111,17 @@ public class CardDeck
             var card = item["card"];
             var cardJson = JsonWrapper.SerializeObject(card);
             var cardObject = JsonWrapper.DeserializeObject<CatalogItem>(cardJson);
-            Helper.StrategyOrStrandardCard cardType = Helper.DeserializeCard(cardObject.ItemId, cardObject.Description, (PlayFab.Json.JsonObject)PlayFab.Json.JsonWrapper.DeserializeObject(cardObject.CustomData), 1);
-            if (cardType.IsStrategyCard)
+            Helper.StrategyOrStrandardCard deserializedCard = Helper.DeserializeCard(cardObject.ItemId, cardObject.Description, (PlayFab.Json.JsonObject)PlayFab.Json.JsonWrapper.DeserializeObject(cardObject.CustomData), 1);
+            if (deserializedCard.IsStrategyCard)
             {
                 // Strategy cards are kept apart and never enter the draw pile.
-                strategyCards.Add(cardType.strategyCard);
+                strategyCards.Add(deserializedCard.strategyCard);
             }
             else
             {
                 var deckItem = new CardDeck.DeckItem();
                 deckItem.Count = count;
-                deckItem.Card = cardType.standardCard;
+                deckItem.Card = deserializedCard.standardCard;
                 deckList.Add(deckItem);
             }
         }

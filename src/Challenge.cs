@@ -28,7 +28,7 @@ public class Challenge {
      * delta time. When the timer reaches zero it stops and the passed in 
      * callback is invoked with this challenge.
      */
-    public void UpdateTimer(float deltaTime, Action<Challenge> challenge) {
+    public void UpdateTimer(float deltaTime, Action<Challenge> onExpired) {
         // Floor shows whole seconds, e.g. 3.7 remaining displays 3; values just below zero display
         // -1.
         timer -= deltaTime;
@@ -37,8 +37,8 @@ public class Challenge {
         // further calls.
         if (timer <= 0) {
             startTimer = false;
-            if (challenge != null)
-                challenge(this);
+            if (onExpired != null)
+                onExpired(this);
         }
     }
 

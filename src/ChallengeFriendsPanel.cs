@@ -62,14 +62,14 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 
 	private List<FacebookPlayFabIdPair> facebookPlayfabIdPair;
 	private List<string> facebookIds,friendPlayfabIds;
-	private Dictionary<string,string> generateFacebookPlayfab;
+	private Dictionary<string,string> facebookToPlayfabId;
 
 	public void Start() {
 		mainRoot = GameObject.Find("Main");
 		facebookPlayfabIdPair = new List<FacebookPlayFabIdPair>();
 		facebookIds = new List<string>();
 		friendPlayfabIds = new List<string>();
-		generateFacebookPlayfab = new Dictionary<string, string>();
+		facebookToPlayfabId = new Dictionary<string, string>();
 		inviteButton.gameObject.SetActive(false);
 		ToggleChallengeButton(false);
 	}
@@ -136,7 +136,7 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 		// Lists are rebuilt from scratch each call; only pairs with a PlayFab ID, meaning friends
 		// who play, are kept.
 		facebookIds.Clear();
-		generateFacebookPlayfab.Clear();
+		facebookToPlayfabId.Clear();
 		friendPlayfabIds.Clear();
 		for(int i=0;i<facebookPlayfabIdPair.Count;i++){
 			Debug.Log(facebookPlayfabIdPair[i].PlayFabId);
@@ -144,7 +144,7 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 				friendPlayfabIds.Add(facebookPlayfabIdPair[i].PlayFabId);
                 facebookIds.Add(facebookPlayfabIdPair[i].FacebookId);
 				// Dictionary.Add throws if the same Facebook ID appears twice in the response.
-				generateFacebookPlayfab.Add(facebookPlayfabIdPair[i].FacebookId,facebookPlayfabIdPair[i].PlayFabId);
+				facebookToPlayfabId.Add(facebookPlayfabIdPair[i].FacebookId,facebookPlayfabIdPair[i].PlayFabId);
 			}
 		}
 		Helper.Log("Friend playfab ids count"+friendPlayfabIds.Count);
@@ -211,9 +211,9 @@ public class ChallengeFriendsPanel : MonoBehaviour {
 						obj.GetComponent<ChallengeFriendData>().panel = this;
 						// Both lookups index by Facebook ID, which exists only for pairs that had
 						// a PlayFab ID, and the online check already required that.
-						obj.GetComponent<ChallengeFriendData>().SetValues(idPair.FacebookId,facebookFriendsList[idPair.FacebookId],fbFriendImage,generateFacebookPlayfab[idPair.FacebookId]);
+						obj.GetComponent<ChallengeFriendData>().SetValues(idPair.FacebookId,facebookFriendsList[idPair.FacebookId],fbFriendImage,facebookToPlayfabId[idPair.FacebookId]);
 						for(int i=0;i<onlineFriends.onlineFriends.Count;i++){
-							if(onlineFriends.onlineFriends[i] == generateFacebookPlayfab[idPair.FacebookId]){
+							if(onlineFriends.onlineFriends[i] == facebookToPlayfabId[idPair.FacebookId]){
 								obj.GetComponent<ChallengeFriendData>().online.SetActive(true);
 								obj.GetComponent<ChallengeFriendData>().offline.SetActive(false);
 								break;

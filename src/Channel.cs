@@ -67,16 +67,16 @@ public class Channel : MonoBehaviour
         ChannelCard aCard = a.GetComponent<ChannelCard>();
         ChannelCard bCard = b.GetComponent<ChannelCard>();
 
-        var multiplier = false;
+        var reverseOrder = false;
 
         if (!aCard.player.isOpponent)
         {
-            multiplier = true;
+            reverseOrder = true;
         }
 
         int nameCompare = String.Compare(aCard.name, bCard.name);
 
-        return (multiplier) ? -nameCompare : nameCompare;
+        return (reverseOrder) ? -nameCompare : nameCompare;
     }
 
     /// <summary>

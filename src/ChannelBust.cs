@@ -118,10 +118,10 @@ public class ChannelBust : ChannelBoost
                     Debug.Log(playedCount + " against " + numCards + " to kill");
                     
                     // The loop iterates over a copy because it removes entries from killedCards.
-                    ChannelCard[] kCards = new ChannelCard[playedCount];
-                    killedCards.CopyTo(kCards);
+                    ChannelCard[] killedCardsCopy = new ChannelCard[playedCount];
+                    killedCards.CopyTo(killedCardsCopy);
 
-                    foreach (ChannelCard killedCard in kCards)
+                    foreach (ChannelCard killedCard in killedCardsCopy)
                     {
                         if (playedCount - count >= numCards)
                         {

@@ -56,11 +56,11 @@ public class DetailCard: CardBase {
 		//if there are abilities to display
 		if(cardDefinition.abilities!=null&&cardDefinition.abilities.Count!=0){
 			abilityTitleObject.SetActive(true);
-			foreach(Ability abl in cardDefinition.abilities){
-				GameObject gpObj = NGUITools.AddChild(displayTable.gameObject, abilityDisplayPrefab);
+			foreach(Ability ability in cardDefinition.abilities){
+				GameObject abilityObject = NGUITools.AddChild(displayTable.gameObject, abilityDisplayPrefab);
 				
-				AbilityDisplay ap = gpObj.GetComponent<AbilityDisplay>();
-				ap.ability = abl;
+				AbilityDisplay abilityDisplay = abilityObject.GetComponent<AbilityDisplay>();
+				abilityDisplay.ability = ability;
 			}
 
 			reDrawGrid = true;

@@ -156,14 +156,14 @@ public class Helper {
 	// NGUI messages
 	public static void ShowMessage( GameObject mainRoot, GameObject msgWindowPrefab, string msg ) {
 		GameObject window = NGUITools.AddChild( mainRoot, msgWindowPrefab );
-		MsgWindow window2 = window.GetComponentInChildren<MsgWindow>();
-		window2.ShowMessage( msg );
+		MsgWindow msgWindow = window.GetComponentInChildren<MsgWindow>();
+		msgWindow.ShowMessage( msg );
 	}
 
 	public static void ShowPrompt( GameObject mainRoot, GameObject promptWindow, string msg, Action onOk, Action onCancel, string okLabel = "OK", string cancelLabel = "CANCEL") {
 		GameObject window = NGUITools.AddChild( mainRoot, promptWindow );
-		PromptWindow window2 = window.GetComponentInChildren<PromptWindow>();
-		window2.ShowPrompt( msg, onOk, onCancel, okLabel, cancelLabel );
+		PromptWindow prompt = window.GetComponentInChildren<PromptWindow>();
+		prompt.ShowPrompt( msg, onOk, onCancel, okLabel, cancelLabel );
 	}
 
 	// Loading bar
@@ -271,29 +271,29 @@ public class Helper {
 			}
 
 			// set some default decks
-			JsonArray list = (JsonArray)obj["default_decks"];
-			int count = list.Count;
+			JsonArray defaultDecks = (JsonArray)obj["default_decks"];
+			int count = defaultDecks.Count;
 
       DeckDefinition deck;
       for( int i = 0 ; i < count ; i++ ) {
-        deck = JsonWrapper.DeserializeObject<DeckDefinition>( list[i].ToString() );
+        deck = JsonWrapper.DeserializeObject<DeckDefinition>( defaultDecks[i].ToString() );
         GameManager.AddToDeckList( deck );
       }
 
 			// bots
       PlayerDef opponent;
-      JsonArray list1 = (JsonArray)obj["opponents"];
-      count = list1.Count;
+      JsonArray opponents = (JsonArray)obj["opponents"];
+      count = opponents.Count;
       for( int i = 0 ; i < count ; i++ ) {
-				opponent = JsonWrapper.DeserializeObject<PlayerDef>( list1[i].ToString() );
+				opponent = JsonWrapper.DeserializeObject<PlayerDef>( opponents[i].ToString() );
         GameManager.AddToOpponentList( opponent );
       }
 
-			JsonArray list2 = (JsonArray)obj["robot_opponents"];
-      count = list2.Count;
+			JsonArray robotOpponents = (JsonArray)obj["robot_opponents"];
+      count = robotOpponents.Count;
 			List<PlayerDef> robots = new List<PlayerDef>();
       for( int i = 0 ; i < count ; i++ ) {
-				opponent = JsonWrapper.DeserializeObject<PlayerDef>( list2[i].ToString() );
+				opponent = JsonWrapper.DeserializeObject<PlayerDef>( robotOpponents[i].ToString() );
 				robots.Add( opponent );
       }
 			GameManager.ROBOT_OPPONENTS = robots;

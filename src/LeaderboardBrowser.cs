@@ -133,14 +133,14 @@ public class LeaderboardBrowser : MonoBehaviour {
 		if (tourney == null) {
 			return;
 		}
-		object a;
-		tourney.TryGetValue ("tagline1", out a);
+		object tagline1;
+		tourney.TryGetValue ("tagline1", out tagline1);
 		
-		object b;
-		tourney.TryGetValue ("tagline2", out b);
+		object tagline2;
+		tourney.TryGetValue ("tagline2", out tagline2);
 		
 		// A missing tagline shows as empty text.
-		firstTourneyTagline.text = a != null ? a.ToString() : string.Empty;
-		secondTourneyTagline.text = b != null ? b.ToString() : string.Empty;
+		firstTourneyTagline.text = tagline1 != null ? tagline1.ToString() : string.Empty;
+		secondTourneyTagline.text = tagline2 != null ? tagline2.ToString() : string.Empty;
 	}
 }

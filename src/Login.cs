@@ -44,8 +44,8 @@ public class Login : MonoBehaviour
     private void LoadNextLevel()
     {
         loader.StopLoading();
-        ResourceManager loadingScreen = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
-        loadingScreen.UpdateAndLoadNextLevel("MainMenu");
+        ResourceManager resourceManager = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
+        resourceManager.UpdateAndLoadNextLevel("MainMenu");
         photonManager.SetActive(true);
     }
 

@@ -25,8 +25,8 @@ public class LoginManager : MonoBehaviour
         if (GameManager.PLAYFAB_USER != null)
         {
             Helper.Log("Quick signing: " + GameManager.PLAYFAB_USER.PrivateInfo.Email);
-            ResourceManager loadingScreen = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
-            loadingScreen.UpdateAndLoadNextLevel("MainMenu");
+            ResourceManager resourceManager = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
+            resourceManager.UpdateAndLoadNextLevel("MainMenu");
             photonManager.SetActive(true);
         }
         else

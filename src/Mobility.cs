@@ -43,31 +43,31 @@ public class Mobility : Ability
     protected override void EnableEffect()
     {
         Helper.Log("init effect " + name + " on " + channelCard.name + " for " + channelCard.player.name + ":" + channelCard.playedChannel.name + " - " + isAllowed);
-        MobilityDragDropItem mddi = channelCard.gameObject.GetComponent<MobilityDragDropItem>();
+        MobilityDragDropItem dragDropItem = channelCard.gameObject.GetComponent<MobilityDragDropItem>();
 
         // Opponent cards never become draggable.
         if (isAllowed && !channelCard.player.isOpponent)
         {
-            if (mddi == null)
+            if (dragDropItem == null)
             {
-                mddi = channelCard.gameObject.AddComponent<MobilityDragDropItem>();
-                mddi.playingCard = channelCard;
+                dragDropItem = channelCard.gameObject.AddComponent<MobilityDragDropItem>();
+                dragDropItem.playingCard = channelCard;
             }
 
-            mddi.enabled = true;
+            dragDropItem.enabled = true;
         }
     }
 
     protected override void DisableEffect()
     {
         Helper.Log("remove effect on " + channelCard.name);
-        MobilityDragDropItem mddi = channelCard.gameObject.GetComponent<MobilityDragDropItem>();
+        MobilityDragDropItem dragDropItem = channelCard.gameObject.GetComponent<MobilityDragDropItem>();
 
-        if (mddi != null)
+        if (dragDropItem != null)
         {
             // An active drag is cancelled before the component is disabled.
-            mddi.ClearMovement();
-            mddi.enabled = false;
+            dragDropItem.ClearMovement();
+            dragDropItem.enabled = false;
         }
     }
 }

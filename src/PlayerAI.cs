@@ -90,11 +90,11 @@ public class PlayerAI : Player {
       List<Channel> otherChannelList = new List<Channel> ();
       foreach (Channel ch in channelList) {
          if (cardDefinition.GetContentType () == ch.GetContentType ()) {
-            int numSameCardsOnChannel = ch.GetCardCount (this, false);
+            int opponentCardCount = ch.GetCardCount (this, false);
             int count = ch.GetCardCount (this, true);
-            // Channels already holding this player's cards come first, as long as the three-card
+            // Channels where the opponent already has cards come first, as long as the three-card
             // limit is not reached.
-            if (numSameCardsOnChannel > 0 && count < 3) {
+            if (opponentCardCount > 0 && count < 3) {
                onChannelList.Add (ch);
             }
             if (count < 3) {

@@ -122,8 +122,8 @@ public class Signup : MonoBehaviour
     {
         if (GameManager.PLAYFAB_USER.PrivateInfo.Email == "validator@studio.example") { return; } // don't load level if logged in user is the validator account
         GameManager.IS_NEW_USER = true;
-        ResourceManager loadingScreen = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
-        loadingScreen.UpdateAndLoadNextLevel("Tutorial Hands-On");
+        ResourceManager resourceManager = GameObject.Find("Resource Manager").GetComponent<ResourceManager>();
+        resourceManager.UpdateAndLoadNextLevel("Tutorial Hands-On");
         photonManager.SetActive(true);
     }
 

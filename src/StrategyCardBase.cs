@@ -57,10 +57,10 @@ public class StrategyCardBase : MonoBehaviour
 
     private void OnDoubleClick()
     {
-        GameObject pfb = NGUITools.AddChild(gameRoot, strategyDetailPrefab);
-        pfb.name = "StrategyCard-" + cardDefinition.Name + "-Detail";
+        GameObject detailObj = NGUITools.AddChild(gameRoot, strategyDetailPrefab);
+        detailObj.name = "StrategyCard-" + cardDefinition.Name + "-Detail";
 
-        StrategyCardBase strategy = pfb.GetComponent<StrategyCardBase>();
+        StrategyCardBase strategy = detailObj.GetComponent<StrategyCardBase>();
         strategy.Initialize(cardDefinition);
     }
 

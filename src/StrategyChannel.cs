@@ -16,9 +16,9 @@ public class StrategyChannel : MonoBehaviour {
 		UIGrid grid = player.isOpponent ? player2 : player1;
 		foreach (StrategyCardDefinition strategyCardDefinition in strategyCardDefinitions)
 		{
-			GameObject playerObject = NGUITools.AddChild(grid.gameObject, strategyChannelCardPrefab);
-			playerObject.name = strategyCardDefinition.Name;
-			StrategyCardBase strategyCard = playerObject.GetComponent<StrategyCardBase>();
+			GameObject strategyCardObject = NGUITools.AddChild(grid.gameObject, strategyChannelCardPrefab);
+			strategyCardObject.name = strategyCardDefinition.Name;
+			StrategyCardBase strategyCard = strategyCardObject.GetComponent<StrategyCardBase>();
 			strategyCard.Initialize(strategyCardDefinition);			
 		}
 		grid.Reposition();

@@ -5,7 +5,7 @@ using UnityEngine;
 public class UserUtils : MonoBehaviour
 {
     public AudioTransition audioHandler;
-    private GameObject obj;
+    private GameObject photonManager;
 
     public void Logout()
     {
@@ -15,11 +15,11 @@ public class UserUtils : MonoBehaviour
         GameManager.ClearCurrentUser();
 
         // destroy photon player object
-        obj = GameObject.FindGameObjectWithTag("PhotonManager");
+        photonManager = GameObject.FindGameObjectWithTag("PhotonManager");
 
-        if(obj != null)
+        if(photonManager != null)
         {
-            Destroy(obj);
+            Destroy(photonManager);
         }
 
         StartCoroutine(audioHandler.FadeAndLoadNextLevel(this.GetComponent<AudioSource>(), "AppStart"));
