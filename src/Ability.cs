@@ -41,7 +41,7 @@ public class DelayedAmplifyHealth : Ability {
 			targetObject = GameObject.Find("Player-2/PlayerDisplay/Display/Sprite");
 		}
 		this.channelCard = channelCard;
-		PlayEvents.endTRHandler +=  new PlayEvents.EndTRHandler(EnableEffect);
+		PlayEvents.endTRHandler +=  EnableEffect;
 	}
 	public override void RemoveEffect(ChannelCard channelCard){
 		PlayEvents.endTRHandler -=  EnableEffect;
@@ -100,7 +100,7 @@ public class DelayedAmplifyWealth : Ability {
 			targetObject = GameObject.Find("Player-2/PlayerDisplay/Display/Sprite");
 		}
 		this.channelCard = channelCard;
-		PlayEvents.endTRHandler +=  new PlayEvents.EndTRHandler(EnableEffect);
+		PlayEvents.endTRHandler +=  EnableEffect;
 	}
 	public override void RemoveEffect(ChannelCard channelCard){
 		PlayEvents.endTRHandler -=  EnableEffect;
@@ -156,7 +156,7 @@ public class DelayedShrinkHealth : Ability {
 			targetObject = GameObject.Find("Player-2/PlayerDisplay/Display/Sprite");
 		}
 		this.channelCard = channelCard;
-		PlayEvents.endTRHandler +=  new PlayEvents.EndTRHandler(EnableEffect);
+		PlayEvents.endTRHandler +=  EnableEffect;
 	}
 	public override void RemoveEffect(ChannelCard channelCard){
 		PlayEvents.endTRHandler -=  EnableEffect;
@@ -212,7 +212,7 @@ public class DelayedShrinkWealth : Ability {
 			targetObject = GameObject.Find("Player-2/PlayerDisplay/Display/Sprite");
 		}
 		this.channelCard = channelCard;
-		PlayEvents.endTRHandler +=  new PlayEvents.EndTRHandler(EnableEffect);
+		PlayEvents.endTRHandler +=  EnableEffect;
 	}
 	public override void RemoveEffect(ChannelCard channelCard){
 		PlayEvents.endTRHandler -=  EnableEffect;
@@ -259,7 +259,7 @@ public class WipeOut : ChannelBoost {
 	
 	public override void SetupEffect(ChannelCard channelCard){
 		this.channelCard = channelCard;
-		PlayEvents.endTRHandler +=  new PlayEvents.EndTRHandler(EnableEffect);
+		PlayEvents.endTRHandler +=  EnableEffect;
 	}
 	
 	protected override void EnableEffect(){

@@ -222,8 +222,7 @@ public class CardDeck
     /// </summary>
     public List<CardDefinition> DealHand(int size)
     {
-        int decksize = m_cards.Count;
-        if (decksize < size)
+        if (m_cards.Count < size)
         {
             Reset();
             Shuffle();
@@ -233,8 +232,7 @@ public class CardDeck
         // size must not exceed the full deck, or null entries are added to the hand.
         for (int i = 0; i < size; i++)
         {
-            CardDefinition c = GetOne();
-            ret.Add(c);
+            ret.Add(GetOne());
         }
         return ret;
     }

@@ -231,9 +231,7 @@ public class CardDefinition
     public virtual CardDefinition Clone()
     {
         // Deep copy, so clones share no lists such as abilities with the source.
-        var ret = this.DeepClone();
-
-        return ret;
+        return this.DeepClone();
     }
 }
 

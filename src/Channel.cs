@@ -546,8 +546,7 @@ public class Channel : MonoBehaviour
                     {
                         if (!playerCache[player].strategyObject.GetActive())
                         {
-                            bool isOpponent = player.isOpponent;
-                            if (!isOpponent)
+                            if (!player.isOpponent)
                             {
                                 // Only the local player's combo counts toward quests.
                                 QuestRewardDisplay.UsedCombo();

@@ -70,9 +70,8 @@ public class ChannelBust : ChannelBoost
                 int count = 1;
 
                 int playedCount = playedCards.Count;
-                int currIndex = playedCount - 1;
 
-                for (int i = currIndex; i >= 0; i--)
+                for (int i = playedCount - 1; i >= 0; i--)
                 {
                     ChannelCard playedCard = playedCards[i];
                     // The played time is part of the key, so two copies of the same card stay

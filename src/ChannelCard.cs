@@ -77,13 +77,11 @@ public class ChannelCard: CardBase  {
 	/// anything.
 	/// </summary>
 	public override bool PlayCardOnChannel(Channel channel){
-		bool result = false;
-
 		if(player.CheckIfOnOkChannel(cardDefinition, channel)){
 			return true;
 		}
 
-		return result;
+		return false;
 	}
 
 	public int GetAttack(){

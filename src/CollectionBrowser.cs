@@ -396,7 +396,7 @@ public class CollectionBrowser : MonoBehaviour
 		Reset();
 		if(SceneManager.GetActiveScene().name == "DeckBuilder")
 		{
-			openPacksButton.SetActive(true && packMenu.ButtonVisible);
+			openPacksButton.SetActive(packMenu.ButtonVisible);
 		}
 		
 		cardList.gameObject.SetActive(false);

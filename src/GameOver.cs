@@ -32,7 +32,6 @@ public class GameOver : MonoBehaviour {
 			opponentName.text = GameManager.OPPONENT.Name;
 
 		Helper.Log(GameManager.PLAY_MODE + " " + GameManager.PLAY_RESULT + " " + GameManager.LAST_OPPONENT_LEVEL);
-		List<PlayerDef> opponents = GameManager.GetOpponents();
 		// Expects an object named Main carrying QuestRewardDisplay, or the quest submissions below
 		// throw.
 		QuestRewardDisplay quest = GameObject.Find("Main").GetComponent<QuestRewardDisplay>();

@@ -118,7 +118,7 @@ public class Helper {
 				PlayerCard c = child.GetComponent<PlayerCard>();
 				c.Initialize( cardDef, null );
 
-				cards.Add( c as PlayerCard );
+				cards.Add( c );
 				position++;
 			}
 		}
@@ -132,7 +132,7 @@ public class Helper {
 			PlayerCard c = child.GetComponent<PlayerCard>();
 			c.Initialize( cardDef, null );
 
-			cards.Add( c as PlayerCard );
+			cards.Add( c );
 			position++;
 		}
 		return cards;
@@ -148,7 +148,7 @@ public class Helper {
 			StrategyCardBase c = child.GetComponent<StrategyCardBase>();
 			c.Initialize(cardDef);
 
-			cards.Add( c as StrategyCardBase );
+			cards.Add( c );
 		}
 		return cards;
 	}
@@ -181,13 +181,11 @@ public class Helper {
 
   // full loader
   public static GameObject GetFullLoader( GameObject parent, GameObject prefab) {
-    GameObject child = NGUITools.AddChild( parent, prefab );
-    return child;
+    return NGUITools.AddChild( parent, prefab );
   }
 
 	public static string GetPaddedNumber( int number, string format ) {
-		string text = number.ToString( format );
-		return text;
+		return number.ToString( format );
 	}
 
 	public static string GetDoubleCharDisplay( string value ) {
@@ -323,7 +321,7 @@ public class Helper {
 			};
 		} else {
 			CardDefinition def = null;
-			if( (byte)contentType == (byte)ContentType.Standard ) {
+			if( contentType == ContentType.Standard ) {
 				def = DeserializeStandardCard( itemData, id, description );
 			} else {
 				def = DeserializeBoosterCard( itemData, id, description );

@@ -38,7 +38,7 @@ public class NewsItemDisplay : MonoBehaviour {
         {
             WWW imageRequest = new WWW(imageUrl);
             yield return imageRequest;
-            Helper.Log((object)imageRequest.bytesDownloaded);
+            Helper.Log(imageRequest.bytesDownloaded);
             // A failed download leaves the texture empty and caches nothing.
             if (string.IsNullOrEmpty(imageRequest.error))
             {

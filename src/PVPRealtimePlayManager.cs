@@ -117,7 +117,7 @@ public class PVPRealtimePlayManager : PlayManager {
     }
 
     protected override void Start() {
-        UnityEngine.Screen.sleepTimeout = (int) UnityEngine.SleepTimeout.NeverSleep;
+        UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
         Helper.Log ("ismaster: "+ PhotonNetwork.isMasterClient );
         // Message handling is switched on here so the network player spawned below can sync.
         PhotonNetwork.isMessageQueueRunning = true;

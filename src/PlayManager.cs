@@ -46,7 +46,7 @@ public class PlayManager : MonoBehaviour {
 	public GameObject quitter;
 
 	protected virtual void Start () {
-		UnityEngine.Screen.sleepTimeout = (int) UnityEngine.SleepTimeout.NeverSleep;
+		UnityEngine.Screen.sleepTimeout = UnityEngine.SleepTimeout.NeverSleep;
 		UnityEngine.Analytics.Experimental.AnalyticsEvent.GameStart();
 		
 		UnityEngine.Analytics.Analytics.CustomEvent (modeToSendAnalytics+":Deck:Combo:"+ GameManager.PLAYERDECKDEFINITION.Name+":"+GameManager.OPPONENT.PlayerDeckDefinition.Name);

@@ -111,10 +111,9 @@ public class Player : MonoBehaviour {
    }
 
    public void DrawCards () {
-      int cardsToDraw = 0;
       // Tops the hand up to five; handCardDefs is cleared first so RenderCards only builds the new
       // cards and keeps the existing ones.
-      cardsToDraw = 5 - handCards.Count;
+      int cardsToDraw = 5 - handCards.Count;
       handCardDefs.Clear ();
       handCardDefs.AddRange (deck.DealHand (cardsToDraw));
       RenderCards ();
@@ -123,8 +122,7 @@ public class Player : MonoBehaviour {
    private void RenderCards () {
       for (int i = 0; i < handCardDefs.Count; i++) {
          CardDefinition cd = handCardDefs[i];
-         GameObject cardTemplate;
-         cardTemplate = (cd.GetContentType () == ContentType.WORK) ? cardPrefab : specialCardPrefab;
+         GameObject cardTemplate = (cd.GetContentType () == ContentType.WORK) ? cardPrefab : specialCardPrefab;
          GameObject go = NGUITools.AddChild (handGrid.gameObject, cardTemplate);
          // Opponent hand cards are created hidden.
          if (isOpponent) {

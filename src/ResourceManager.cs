@@ -78,10 +78,9 @@ public class ResourceManager : MonoBehaviour {
       JsonObject jsonResult = (JsonObject)result.FunctionResult;
       List<object> cards = new List<object>();
       if( (bool)jsonResult["anyNewCards"] ) {
-        string dt = (string)jsonResult["latestDate"]; 
         // The newest date is saved only once every file has arrived, so a failed download is asked
         // for again next time.
-        latestDate = dt;
+        latestDate = (string)jsonResult["latestDate"];
         downloadFailed = false;
         cards = (List<object>)jsonResult["cardKeys"];
       }
@@ -191,9 +190,7 @@ public class ResourceManager : MonoBehaviour {
     // bundled Resources.
     if (isHardcodedImage || File.Exists (cardFile)) {
 
-			string storageFile = "file://";
-      
-      WWW www = new WWW(storageFile + cardFile);
+      WWW www = new WWW("file://" + cardFile);
       // Busy-waits on the main thread until the local file read finishes.
       while( !www.isDone ) {  }    
 			texture = www.texture;

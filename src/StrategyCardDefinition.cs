@@ -182,8 +182,6 @@ public class StrategyCardDefinition
     /// </summary>
     public StrategyCardDefinition Clone()
     {
-        StrategyCardDefinition cloned = this.DeepClone();
-
-        return cloned;
+        return this.DeepClone();
     }
 }

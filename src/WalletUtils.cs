@@ -38,7 +38,7 @@ public class WalletUtils : MonoBehaviour
             {
                 GameManager.USERWALLET["SL"] += silver;
 
-				AnalyticsEvent.ItemAcquired(AcquisitionType.Soft, "reward", (float) silver, "SL", GameManager.USERWALLET["SL"]);
+				AnalyticsEvent.ItemAcquired(AcquisitionType.Soft, "reward", silver, "SL", GameManager.USERWALLET["SL"]);
             }
         },
         (err) =>
@@ -66,7 +66,7 @@ public class WalletUtils : MonoBehaviour
             {
                 GameManager.USERWALLET["SL"] -= silver;
 
-				AnalyticsEvent.ItemSpent(AcquisitionType.Soft, "reward", (float) silver, "SL", GameManager.USERWALLET["SL"]);
+				AnalyticsEvent.ItemSpent(AcquisitionType.Soft, "reward", silver, "SL", GameManager.USERWALLET["SL"]);
             }
         },
         (err) =>

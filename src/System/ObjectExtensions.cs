@@ -15,8 +15,7 @@ namespace System
         {
           string jsonString = JsonWrapper.SerializeObject( obj );
           Helper.Log(jsonString);
-          object result = JsonWrapper.DeserializeObject<T>(jsonString);
-          return (T)result;
+          return JsonWrapper.DeserializeObject<T>(jsonString);
         }
 
         /// <summary>
