@@ -160,6 +160,7 @@ public class IncomingChallengeTests : GameTest
 		EngineHost.RunFrames(2);
 		Assert.True(Find<PlayerSelection>().multiplayer.activeSelf);
 
+		GameManager.PLAYERDECKDEFINITION = GameManager.GetDeck(1);
 		Find<BeginMatch>().StartGame();
 		EngineHost.RunFrame();
 		Assert.Equal("BeginGame", PhotonNetwork.SentRPCs.Last().Item2);
